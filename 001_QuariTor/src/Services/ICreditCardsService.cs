@@ -1,0 +1,25 @@
+using BelsaDex.CreditCard;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace QuariTor.Services
+{
+    public interface ICreditCardsService
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// Cards the user has saved; the card number itself is entered only in the hosted page.
+        /// </summary>
+        Task<IEnumerable<CreditCardModel>> GetAll();
+        Task Save(CreditCardModel card);
+        Task<DeleteCreditCardModel> Remove(CreditCardModel card);
+        /// <summary>
+        /// The parameter is named vehicle but takes a card.
+        /// </summary>
+        Task SetLastUsed(CreditCardModel vehicle);
+        Task<CreditCardModel> GetDefault();
+
+        #endregion
+    }
+}

@@ -1,0 +1,161 @@
+using QuariTor.Generated;
+using QuariTor.Helpers;
+using QuariTor.Services;
+using BelsaDex.Dependency;
+using BelsaDex.Tariff;
+using BelsaDex.Vehicle;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using BelsaDex.CreditCard;
+
+namespace QuariTor.ViewModels
+{
+    /// <summary>
+    /// View model listing the user's current permits and upcoming ones, sorted by start time.
+    /// </summary>
+    public class PermitsPageViewModel : BaseViewModel
+    {
+
+        private readonly IPermitService _permitService;
+        private readonly IVehicleService _vehicleService;
+        private readonly ICreditCardsService _creditCardsService;
+        private ObservableRangeCollection<PermitDisplayModel> _activePermits = new ObservableRangeCollection<PermitDisplayModel>();
+        private ObservableRangeCollection<PermitDisplayModel> _inactivePermits = new ObservableRangeCollection<PermitDisplayModel>();
+        private bool _noResults;
+
+        #region Properties
+        public ObservableRangeCollection<PermitDisplayModel> ActivePermits
+        {
+            get
+            {
+                return _activePermits;
+            }
+            set
+            {
+                SetProperty(ref _activePermits, value);
+            }
+        }
+
+        public ObservableRangeCollection<PermitDisplayModel> InactivePermits
+        {
+            get
+            {
+                return _inactivePermits;
+            }
+            set
+            {
+                SetProperty(ref _inactivePermits, value);
+            }
+        }
+
+        public bool NoResults
+        {
+            get
+            {
+                return _noResults;
+            }
+            set
+            {
+                SetProperty(ref _noResults, value);
+            }
+        }
+        #endregion
+
+        #region Commands
+        public Command LoadCommand;
+        #endregion
+
+        #region Events
+        public Action<bool> OnAddVehicle;
+        public Action<bool> OnAddCreditCard;
+        #endregion
+
+        #region Constructor
+        public PermitsPageViewModel(IPermitService permitService, IVehicleService vehicleService, ICreditCardsService cardsService)
+        {
+            _permitService = permitService;
+            _vehicleService = vehicleService;
+            _creditCardsService = cardsService;
+
+            LoadCommand = new Command(async () => await Load());
+        }
+
+        /// <summary>
+        /// Both checks call the service every time, so each costs a full fetch.
+        /// </summary>
+        public async Task<bool> HasAnyVehicles()
+        {
+            var vehicles = await _vehicleService.GetAll();
+            return vehicles.Any();
+        }
+
+        public async Task<bool> HasAnyCards()
+        {
+            var cards = await _creditCardsService.GetAll();
+            return cards.Any();
+        }
+
+        #endregion
+
+        private async Task Load()
+        {
+            if (IsBusy)
+            {
+                return;
+            }
+            IsBusy = true;
+
+            // An exception in this method leaves IsBusy true, which blocks later loads.
+            IEnumerable<PermitDisplayModel> permits = await _permitService.GetAll();
+            IEnumerable<VehicleModel> vehicles = await _vehicleService.GetAll();
+            IEnumerable<string> vehiclesVrn = vehicles.Select(vehicle => { return vehicle.VRN; });
+            DateTime dateTimeNow = DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow();
+
+
+            // Permits starting after now are upcoming; those that are running now, with both
+            // bounds inclusive, are active, and permits that have already ended fall into neither
+            // list.
+            var unActivePermit = permits.Where(model => { return model.StartTime > dateTimeNow; })
+                .OrderBy(model => { return model.StartTime; }).Select((PermitDisplayModel permit) =>
+                {
+
+                    // A permit is extendable only when its VRN matches one of the user's vehicles.
+                    permit.Extendable = vehiclesVrn.Contains(permit.VRN);
+                    permit.UkNow = DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow();
+                    return permit;
+                });
+
+            var activePermit = permits.Where(model => {
+                var abc = model.StartTime <= dateTimeNow && model.EndTime >= dateTimeNow;
+                return abc;
+            }).OrderBy(model => { return model.StartTime; }).Select((PermitDisplayModel permit) =>
+            {
+
+                permit.UkNow = DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow();
+                permit.Extendable = vehiclesVrn.Contains(permit.VRN);
+                return permit;
+            });
+
+            // The query runs again for each Count and ReplaceRange, and the service is called
+            // again for the current time on each run.
+            if (unActivePermit.Count() != 0)
+            {
+                // An empty result leaves the previous items in place, so a permit that has moved
+                // out of a list still shows until that list gets new items.
+                InactivePermits.ReplaceRange(unActivePermit);
+            }
+            if (activePermit.Count() != 0)
+            {
+                ActivePermits.ReplaceRange(activePermit);
+            }
+
+            // Worked out from the collections after the updates, so old items kept from before
+            // count as results.
+            NoResults = !InactivePermits.Any() && !ActivePermits.Any();
+            IsBusy = false;
+        }
+    }
+}
