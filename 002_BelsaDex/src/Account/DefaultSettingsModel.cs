@@ -1,5 +1,4 @@
 using BelsaDex.CreditCard;
-using BelsaDex.User;
 using BelsaDex.Vehicle;
 using System.Linq;
 

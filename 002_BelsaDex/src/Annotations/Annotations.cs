@@ -2,6 +2,14 @@ using System;
 
 namespace BelsaDex.Annotations
 {
+    /// <summary>
+    /// Marks a method that raises PropertyChanged for the property whose name it is given.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+    }
+
     public enum AssertionConditionType
     {
         IS_TRUE = 0,

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace BelsaDex.Anprv2.Tariff
 {
-    public class SiteTariffSlotListViewModel : AnprV2Base
+    public class SiteTariffSlotListViewModel : Anprv2ModelBase
     {       
         public int SiteId { get; set; }
         /// <summary>

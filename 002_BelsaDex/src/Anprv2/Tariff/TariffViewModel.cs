@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace BelsaDex.Anprv2.Tariff
 {
-    public class TariffViewModel : AnprV2Base
+    public class TariffViewModel : Anprv2ModelBase
     {
         public int? Id { get; set; }
         public string Description { get; set; }

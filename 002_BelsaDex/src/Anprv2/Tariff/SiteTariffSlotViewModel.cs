@@ -1,0 +1,6 @@
+namespace BelsaDex.Anprv2.Tariff
+{
+    public class SiteTariffSlotViewModel
+    {
+    }
+}
