@@ -39,6 +39,9 @@ namespace QuariTor
 
         public static MasterDetailPage MasterDetailPage { get; set; }
 
+        public static bool DefaultsLoaded { get; set; }
+        public static Color DefaultBackgroundColor { get; set; } = Color.White;
+
         public App(AppLink appLink = null)
         {
             InitializeComponent();
@@ -52,7 +55,7 @@ namespace QuariTor
             })
             { })
             {
-                BaseAddress = new Uri("https://api.example"),
+                BaseAddress = new Uri(Environment.GetEnvironmentVariable("QUARITOR_API") ?? "https://api.example"),
                 Timeout = TimeSpan.FromSeconds(30),
             });
             ApiRepository = new ApiRepository(apiRepository);
@@ -80,7 +83,7 @@ namespace QuariTor
 
             SetMainPage(appLink);
 
-            DependencyService.Register<BelsaDex.Dependency.UkDateTimeNow>();
+            DependencyService.Register<BelsaDex.Dependency.UkDateTimeNow, Dependency.UkDateTimeNowImplementation>();
 
             // Both password-reset and permit-extend links come through this one message. The path
             // is lower-cased, so matching ignores case.
@@ -146,8 +149,8 @@ namespace QuariTor
 
             // This does currently only work when MasterDetail is setup with content
             var addPermitPage = new AddPermitPage2(new AddPermitViewModel2(PermitService, VehicleService, ApiService),
-                                                  isExtendingPermit: true,
-                                                  syncWhenSaved: false);
+                                                  loadDefaults: false,
+                                                  extending: true);
 
             // A failed lookup leaves permit null, and then no page is pushed.
             PermitDisplayModel permit = null;

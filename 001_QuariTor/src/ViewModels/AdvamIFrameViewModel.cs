@@ -5,7 +5,6 @@ using BelsaDex.Advam;
 using BelsaDex.Location;
 using BelsaDex.Tariff;
 using BelsaDex.Vehicle;
-using BelsaDex.ViewModel;
 using Xamarin.Forms;
 
 namespace QuariTor.ViewModels

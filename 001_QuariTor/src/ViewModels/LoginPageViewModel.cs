@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using QuariTor.Services;
 using Xamarin.Forms;
 using BelsaDex.Contact;
-using BelsaDex.Session;
 using Refit;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using QuariTor.Generated;
 using QuariTor.Helpers.Network;
 using Splat;
 

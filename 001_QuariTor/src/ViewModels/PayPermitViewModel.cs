@@ -9,7 +9,6 @@ using BelsaDex.Advam;
 using BelsaDex.CreditCard;
 using BelsaDex.Enums;
 using BelsaDex.Location;
-using BelsaDex.Parking;
 using BelsaDex.Tariff;
 using BelsaDex.ToastMessages;
 using BelsaDex.Vehicle;
@@ -228,13 +227,13 @@ namespace QuariTor.ViewModels
                 {
                     Icon      = "vt_scooter.png",
                     Label     = "Electric Motorcycle",
-                    Type      = VehicleTypeEnum.EMotorcycle
+                    Type      = VehicleTypeEnum.ElectricMotorcycle
                 },
                 new VehicleTypeModel
                 {
                     Icon      = "vt_truck.png",
                     Label     = "Heavy Goods Vehicle",
-                    Type      = VehicleTypeEnum.HeavyGoods
+                    Type      = VehicleTypeEnum.HeavyGoodsVehicle
                 },
             };
 

@@ -1,4 +1,3 @@
-using QuariTor.Generated;
 using QuariTor.Helpers;
 using QuariTor.Services;
 using BelsaDex.Dependency;

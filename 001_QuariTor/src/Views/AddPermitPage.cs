@@ -64,7 +64,7 @@ namespace QuariTor.Views
 
             _vehicleDropdown.OnDropdownTapped += async () =>
             {
-                var page = new VehiclesViewPage(new VehiclesViewModel(App.VehicleService));
+                var page = new VehiclesDropDown(new VehiclesViewModel(App.VehicleService));
                 page.OnVehicleSelected += async (item) =>
                 {
                     // The vehicle is validated right after it is set; the location handler below

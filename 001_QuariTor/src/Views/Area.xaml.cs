@@ -8,7 +8,7 @@ namespace QuariTor.Views
     public partial class Area : ContentView
     {
         public static BindableProperty ImageProperty = BindableProperty.Create("Image", typeof(string), typeof(string), "");
-        public static BindableProperty IsReadonlyProperty = BindableProperty.Create("IsReadonly", typeof(bool), typeof(Dropdown), true);
+        public static BindableProperty IsReadonlyProperty = BindableProperty.Create("IsReadonly", typeof(bool), typeof(Area), true);
         public static BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(string), "", propertyChanged: OnTextChanged);
         public static BindableProperty LabelProperty = BindableProperty.Create("Label", typeof(string), typeof(string), "");
         public static BindableProperty ErrorMessageProperty = BindableProperty.Create("ErrorMessage", typeof(string), typeof(string), "", propertyChanged: OnErrorMessageChanged);

@@ -10,7 +10,6 @@ namespace QuariTor.Views
     using BelsaDex.Advam;
     using Rg.Plugins.Popup.Services;
     using Rg.Plugins.Popup.Pages;
-    using QuariTor.Models;
     using System.Runtime.CompilerServices;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

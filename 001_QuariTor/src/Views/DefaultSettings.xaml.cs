@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using QuariTor.Converters;
 using QuariTor.ViewModels;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -30,7 +29,7 @@ namespace QuariTor.Views {
 			Title = "Default Settings";
 
 			_vehicleDropdown.OnDropdownTapped += async () => {
-				VehiclesViewPage vehiclesViewPage = new VehiclesViewPage (new VehiclesViewModel (App.VehicleService));
+				VehiclesDropDown vehiclesViewPage = new VehiclesDropDown (new VehiclesViewModel (App.VehicleService));
 				vehiclesViewPage.OnVehicleSelected += async (item) => {
 
 					// Set before popping, so this page shows the choice on return.

@@ -4,12 +4,10 @@ using System.Linq;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using QuariTor.ViewModels;
 using QuariTor.Events;
 using QuariTor.Helpers;
-using QuariTor.Models;
 
 namespace QuariTor.Views
 {

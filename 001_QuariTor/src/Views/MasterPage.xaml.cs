@@ -49,9 +49,9 @@ namespace QuariTor.Views
             var navPage = (NavigationPage)masterDetailPage.Detail;
 
             masterDetailPage.IsPresented = false;
-            if (!(navPage.Navigation.NavigationStack[navPage.Navigation.NavigationStack.Count - 1] is VehiclesViewPage))
+            if (!(navPage.Navigation.NavigationStack[navPage.Navigation.NavigationStack.Count - 1] is VehiclesDropDown))
             {
-                masterDetailPage.Detail = new NavigationPage(new VehiclesViewPage(new VehiclesViewModel(App.VehicleService)));
+                masterDetailPage.Detail = new NavigationPage(new VehiclesDropDown(new VehiclesViewModel(App.VehicleService)));
             }
         }
 

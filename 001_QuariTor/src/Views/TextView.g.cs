@@ -20,7 +20,7 @@ namespace QuariTor.Views {
             LabelView.IsVisible = false;
         }
 
-        public static global::Xamarin.Forms.BindableProperty IsReadonlyProperty = Xamarin.Forms.BindableProperty.Create(propertyName: "IsReadonly", returnType: typeof(bool), declaringType: typeof(Input), defaultValue: true, defaultBindingMode: Xamarin.Forms.BindingMode.TwoWay, validateValue: null, propertyChanged: IsReadonlyPropertyChanged);
+        public static global::Xamarin.Forms.BindableProperty IsReadonlyProperty = Xamarin.Forms.BindableProperty.Create(propertyName: "IsReadonly", returnType: typeof(bool), declaringType: typeof(TextView), defaultValue: true, defaultBindingMode: Xamarin.Forms.BindingMode.TwoWay, validateValue: null, propertyChanged: IsReadonlyPropertyChanged);
 
         public static global::Xamarin.Forms.BindableProperty ImageProperty = Xamarin.Forms.BindableProperty.Create(propertyName: "Image", returnType: typeof(string), declaringType: typeof(string), defaultValue: "", defaultBindingMode: Xamarin.Forms.BindingMode.TwoWay);
 
