@@ -57,7 +57,7 @@ namespace QuariTor
             {
                 BaseAddress = new Uri(Environment.GetEnvironmentVariable("QUARITOR_API") ?? "https://api.example"),
                 Timeout = TimeSpan.FromSeconds(30),
-            });
+            }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             ApiRepository = new ApiRepository(apiRepository);
 
             // Each repository instance is shared by several services, so they all read and write
