@@ -211,7 +211,7 @@ namespace QuariTor
 
             resetPasswordPage.OnSuccess += async () =>
             {
-                await currentMainPage.Navigation.PopToRootAsync();
+                await Application.Current.MainPage.Navigation.PopToRootAsync();
             };
 
             // MainPage is read again here because LogOut can replace it.

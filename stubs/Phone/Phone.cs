@@ -112,24 +112,22 @@ namespace QuariTor.Phone
         {
             var parts = line.Trim().Split(' ', 2);
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
-            string First() => rest.Split(' ', 2)[0];
-            string Second() => rest.Split(' ', 2).ElementAtOrDefault(1) ?? "";
             try
             {
                 switch (parts[0])
                 {
                     case "show": break;
                     case "tap": Tap(rest); break;
-                    case "type": Find<Entry>(First()).Text = Second(); break;
-                    case "pick": var picker = Find<Picker>(First()); picker.SelectedIndex = picker.Items.IndexOf(Second()); break;
+                    case "type": Type(rest); break;
+                    case "pick": var (picker, item) = Split<Picker>(rest); picker.SelectedIndex = picker.Items.IndexOf(item); break;
                     case "toggle": var toggle = Find<Switch>(rest); toggle.IsToggled = !toggle.IsToggled; break;
-                    case "date": Find<DatePicker>(First()).Date = DateTime.ParseExact(Second(), "yyyy-MM-dd", CultureInfo.InvariantCulture); break;
-                    case "time": Find<TimePicker>(First()).Time = TimeSpan.ParseExact(Second(), @"hh\:mm", CultureInfo.InvariantCulture); break;
+                    case "date": var (datePicker, date) = Split<DatePicker>(rest); datePicker.Date = DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture); break;
+                    case "time": var (timePicker, time) = Split<TimePicker>(rest); timePicker.Time = TimeSpan.ParseExact(time, @"hh\:mm", CultureInfo.InvariantCulture); break;
                     case "back": await Back(); break;
-                    case "menu": ((MasterDetailPage)Application.Current.MainPage).IsPresented = true; break;
+                    case "menu": (Application.Current.MainPage as MasterDetailPage ?? throw new ActionException("no menu on this screen")).IsPresented = true; break;
                     case "link": MessagingCenter.Send(App, "ResetPasswordEvent", new AppLink { Link = new Uri(rest) }); break;
                     case "web": Web(rest); break;
-                    case "scan": Scan(First(), Second()); break;
+                    case "scan": Scan(rest.Split(' ')[0], rest.Split(' ').Last()); break;
                     case "wait": await Task.Delay(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); break;
                     default: _log.AppendLine($"? unknown action: {parts[0]}"); break;
                 }
@@ -271,7 +269,28 @@ namespace QuariTor.Phone
         /// </summary>
         T Find<T>(string key) where T : Element => (T)FindAll(key, e => e is T).FirstOrDefault() ?? throw new ActionException($"no {typeof(T).Name} '{key}' on the screen");
 
-        IEnumerable<Element> FindAll(string key, Func<Element, bool> kind)
+        /// <summary>
+        /// "NAME VALUE" where NAME may hold spaces: the longest NAME that an element of type T has.
+        /// </summary>
+        (T, string) Split<T>(string rest) where T : Element
+        {
+            var cut = Enumerable.Range(0, rest.Length).Where(i => rest[i] == ' ').Reverse()
+                .FirstOrDefault(i => FindAll(rest[..i], e => e is T, exact: true).Any(), rest.IndexOf(' '));
+            return cut < 0 ? (Find<T>(rest), "") : (Find<T>(rest[..cut]), rest[(cut + 1)..]);
+        }
+
+        /// <summary>
+        /// Types the text into the entry a key at a time, as a keyboard does, after clearing it.
+        /// </summary>
+        void Type(string rest)
+        {
+            var (entry, text) = Split<Entry>(rest);
+            entry.Text = "";
+            foreach (var key in text)
+                entry.Text = (entry.Text ?? "") + key;
+        }
+
+        IEnumerable<Element> FindAll(string key, Func<Element, bool> kind, bool exact = false)
         {
             var root = (Element)TopPopup ?? CurrentPage();
             var names = Names(root);
@@ -285,7 +304,7 @@ namespace QuariTor.Phone
                     keyed.Add((e, new[] { names.GetValueOrDefault(e), (e as Entry)?.Placeholder, (e as Button)?.Text, (e as Label) is Label lb ? Text(lb) : null,
                         File((e as Image)?.Source ?? (e as ImageButton)?.Source ?? (e as Button)?.ImageSource), e is ViewCell cell ? string.Join(" | ", Lines(cell.View)) : null, label }));
             }
-            return keyed.Where(k => k.keys.Contains(key)).Concat(keyed.Where(k => k.keys.Any(x => x?.Contains(key, StringComparison.OrdinalIgnoreCase) == true))).Select(k => k.e);
+            return keyed.Where(k => k.keys.Contains(key, StringComparer.OrdinalIgnoreCase)).Concat(exact ? [] : keyed.Where(k => k.keys.Any(x => x?.Contains(key, StringComparison.OrdinalIgnoreCase) == true))).Select(k => k.e);
         }
 
         void Tap(string key)

@@ -6,8 +6,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
 using QuariTor.Helpers;
+using QuariTor.Net;
+using QuariTor.Phone;
 using QuariTor.Services;
 using Refit;
+using Xamarin.Forms;
 using Xunit;
 
 namespace QuariTor.Tests
@@ -59,6 +62,37 @@ namespace QuariTor.Tests
             {
                 CrossConnectivity.Current.IsConnected = true;
             }
+        }
+
+        [Fact]
+        public void The_handler_puts_the_token_only_into_bearer_requests_and_reports_a_refusal()
+        {
+            var token = Api.Token(Api.NewUser()).Result;
+            var loop = new UiLoop();
+            loop.Run(async () =>
+            {
+                HeadlessPlatform.Install(loop);
+                var asked = 0;
+                var refused = 0;
+                MessagingCenter.Subscribe<AuthenticatedHttpClientHandler>(this, "UnauthorizedEvent", _ => refused++);
+                var http = new HttpClient(new AuthenticatedHttpClientHandler(() => Task.FromResult(asked++ == 0 ? token : "ended"))) { BaseAddress = new Uri(Api.Url) };
+                HttpRequestMessage Bearer()
+                {
+                    var request = new HttpRequestMessage(HttpMethod.Get, "/api/vehicle/getallvehicles");
+                    request.Headers.TryAddWithoutValidation("Authorization", "Bearer ");
+                    return request;
+                }
+
+                (await http.PostAsync("/api/Account/LostPassword", new StringContent("{}", Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+                Assert.Equal(0, asked);
+                (await http.SendAsync(Bearer())).EnsureSuccessStatusCode();
+                Assert.Equal((1, 0), (asked, refused));
+
+                Assert.Equal(HttpStatusCode.Unauthorized, (await http.SendAsync(Bearer())).StatusCode);
+                await loop.Idle();
+                Assert.Equal(1, refused);
+                MessagingCenter.Unsubscribe<AuthenticatedHttpClientHandler>(this, "UnauthorizedEvent");
+            });
         }
 
         [Theory]
