@@ -189,7 +189,8 @@ namespace QuariTor.Phone
         {
             var names = Names(root);
             string Name(Element e, string fallback) => names.TryGetValue(e, out var name) ? name : fallback;
-            foreach (var e in Elements(root))
+            bool InRow(Element e) => e != root && e.Parent != null && e.Parent != root && (e.Parent is ViewCell || InRow(e.Parent));
+            foreach (var e in Elements(root).Where(e => !InRow(e)))
             {
                 switch (e)
                 {
@@ -232,18 +233,17 @@ namespace QuariTor.Phone
         static string File(ImageSource source) => (source as FileImageSource)?.File;
 
         /// <summary>
-        /// The visible elements under root in order; a list gives its rows as cells, then its footer.
+        /// The visible elements under root in order; a list gives its rows as cells, each followed
+        /// by what it shows, then its footer.
         /// </summary>
         static IEnumerable<Element> Elements(Element root)
         {
             if (root is VisualElement visual && !visual.IsVisible)
                 yield break;
             yield return root;
-            if (root is ViewCell)
-                yield break;
             var children = root is ListView list
                 ? list.TemplatedItems.Cast<Element>().Append(list.Footer as Element).Where(e => e != null)
-                : ((IElementController)root).LogicalChildren;
+                : root is ViewCell cell ? new[] { cell.View } : ((IElementController)root).LogicalChildren;
             foreach (var child in children.ToList())
                 foreach (var e in Elements(child))
                     yield return e;
@@ -255,7 +255,7 @@ namespace QuariTor.Phone
         static Dictionary<Element, string> Names(Element root)
         {
             var names = new Dictionary<Element, string>();
-            foreach (var owner in Elements(root).Concat(Elements(root).OfType<ViewCell>().SelectMany(c => Elements(c.View))))
+            foreach (var owner in Elements(root))
                 for (var type = owner.GetType(); type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (typeof(Element).IsAssignableFrom(field.FieldType) && field.GetValue(owner) is Element named)

@@ -60,7 +60,7 @@ namespace QuariTor.Tests
                 Assert.Contains($"Failed to register. Please try again.\n\nPhone number {taken} is already taken.", await phone.Do("tap Register"));
                 await phone.Do("tap Continue");
 
-                var user = "0" + taken.Substring(1, 9) + "9";
+                var user = "078" + taken[3..];
                 await phone.Do($"type Phone {user}");
                 Assert.StartsWith("== Add vehicle - Step 2 of 3 ==", await phone.Do("tap Register"));
                 await phone.Do("type VRN ab 12 cde");

@@ -47,6 +47,32 @@ namespace QuariTor.Tests
             return (await answer.EnsureSuccessStatusCode().Content.ReadFromJsonAsync<Dictionary<string, object>>())["access_token"].ToString();
         }
 
+        /// <summary>
+        /// Sends one of the app's routes for the user, as another phone of theirs would.
+        /// </summary>
+        public static async Task<T> Post<T>(string phone, string route, object body)
+        {
+            var http = Http;
+            http.DefaultRequestHeaders.Authorization = new("Bearer", await Token(phone));
+            return await (await http.PostAsJsonAsync(route, body)).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<T>();
+        }
+
+        /// <summary>
+        /// A new user with these vehicles and typed cards ("NUMBER MM/YY"), stored on the server.
+        /// </summary>
+        public static string NewUser(string[] vehicles, params string[] cards)
+        {
+            var phone = NewUser();
+            foreach (var vrn in vehicles)
+                Post<object>(phone, "/api/vehicle/savevehicle", new { Vrn = vrn, VehicleType = 1, Active = true }).Wait();
+            foreach (var card in cards)
+                Post<object>(phone, "/api/CreditCard/SaveCreditCard", new
+                {
+                    CardNumber = card[..16], LastFourDigits = card[12..16], ExpireyMonth = int.Parse(card[17..19]), ExpireyYear = 2000 + int.Parse(card[20..22]), Active = true
+                }).Wait();
+            return phone;
+        }
+
         public static async Task<string> SignIn(this Phone.Phone phone, string user, string password = "Secret1")
         {
             await phone.Do($"type Phone {user}");

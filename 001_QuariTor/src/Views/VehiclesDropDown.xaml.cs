@@ -44,9 +44,9 @@ namespace QuariTor.Views
 
         void OnVehicleTapped(object sender, ItemTappedEventArgs e)
         {
-            // OnVehicleSelected must be assigned before any tap, and each tapped item is expected
-            // to be a VehicleModel.
-            OnVehicleSelected((VehicleModel)e.Item);
+            // OnVehicleSelected is assigned where the page picks a vehicle; the menu's Vehicles page
+            // only lists them. Each tapped item is expected to be a VehicleModel.
+            OnVehicleSelected?.Invoke((VehicleModel)e.Item);
         }
     }
 }
