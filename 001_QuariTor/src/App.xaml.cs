@@ -168,6 +168,7 @@ namespace QuariTor
             if (permit != null && currentMainPage is MasterDetailPage)
             {
                 addPermitPage.Permit = permit;
+                addPermitPage.SetDurations(await ApiService.GetDurationsList(permit));
                 var navigation = (currentMainPage as MasterDetailPage).Detail;
                 addPermitPage.PermitSaved += async () =>
                 {

@@ -219,7 +219,7 @@ namespace QuariTor.Phone
                         yield return $"(web: {(web.Source is UrlWebViewSource url ? url.Url : "page")})";
                         break;
                     case Map map:
-                        yield return $"(map: centre {map.VisibleRegion?.Center.Latitude}, {map.VisibleRegion?.Center.Longitude}; pins: {string.Join("; ", map.Pins.Select(p => p.Label))})";
+                        yield return $"(map: centre {map.VisibleRegion?.Center.Latitude}, {map.VisibleRegion?.Center.Longitude}; pins: {string.Join("; ", map.Pins.Select(p => $"'{p.Label}' at {p.Position.Latitude}, {p.Position.Longitude}"))})";
                         break;
                     case ViewCell cell:
                         yield return "- " + string.Join(" | ", Lines(cell.View));

@@ -436,7 +436,7 @@ namespace QuariTor.ViewModels
                 model.SiteId = Location.Id;
 
                 // Navigate to Payment VM
-                this.OpenPayPermitPage.Invoke(model, Location, Vehicle, EndDate, null);
+                this.OpenPayPermitPage.Invoke(model, Location, Vehicle, EndDate, _selectedBlockId);
             }
             catch (ApiException ex) {
                 // ApiException messages are shown to the user as they are; every other exception
@@ -458,7 +458,7 @@ namespace QuariTor.ViewModels
         /// <param name="permitModel"></param>
         public void LoadPayPermitPageFromOutside(PermitModel permitModel)
         {
-            this.OpenPayPermitPage.Invoke(permitModel, Location, Vehicle, EndDate, null);
+            this.OpenPayPermitPage.Invoke(permitModel, Location, Vehicle, EndDate, _selectedBlockId);
         }
 
         /// <summary>

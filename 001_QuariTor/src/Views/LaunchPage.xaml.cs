@@ -59,6 +59,7 @@ namespace QuariTor.Views
                     {
                         var newPermitPage = new AddPermitPage2(new AddPermitViewModel2(App.PermitService, App.VehicleService, App.ApiService), false, false);
                         newPermitPage.Permit = permit;
+                        newPermitPage.SetDurations(await App.ApiService.GetDurationsList(permit));
                         newPermitPage.PermitSaved += async () =>
                         {
                             await menuPage.Navigation.PopToRootAsync();

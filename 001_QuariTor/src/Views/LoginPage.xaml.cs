@@ -68,6 +68,7 @@ namespace QuariTor.Views
                     if (permit != null) {
                         AddPermitPage2 page = new AddPermitPage2(new AddPermitViewModel2(App.PermitService, App.VehicleService, App.ApiService), false, false);
                         page.Permit = permit;
+                        page.SetDurations(await App.ApiService.GetDurationsList(permit));
                         page.PermitSaved += async () => {
                             // After saving, pop back to the permit list, which sits at the root of
                             // the detail stack.

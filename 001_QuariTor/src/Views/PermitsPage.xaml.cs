@@ -90,16 +90,16 @@ namespace QuariTor.Views
 			{
 				SetNowDateForPermits(_viewModel.ActivePermits);
 				SetNowDateForPermits(_viewModel.InactivePermits);
-				// If any active permit has passed its end time, the timer stops and a "synced"
-				// message is sent from this page. Ticks stay stopped until OnAppearing starts a
-				// new timer.
+				// If any active permit has passed its end time, the timer stops and "synced" is
+				// sent as the sync service sends it, so the lists reload. Ticks stay stopped until
+				// OnAppearing starts a new timer.
 				var now = DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow();
 				if (_viewModel.ActivePermits.Any(x => x.EndTime < now))
 				{
 					
 					_timer.Dispose();
 					_timer = null;
-					MessagingCenter.Send((PermitsPage) this, "synced");
+					MessagingCenter.Send(App.SyncService, "synced");
 
 				}
 			});
