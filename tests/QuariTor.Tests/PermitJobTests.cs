@@ -111,8 +111,10 @@ namespace QuariTor.Tests
             });
         }
 
-        [Fact]
-        public void Pay_saves_a_free_stay_and_a_paid_one_only_once_the_payment_is_made()
+        [Theory]
+        [InlineData("Android")]
+        [InlineData("iOS")]
+        public void Pay_saves_a_free_stay_and_a_paid_one_only_once_the_payment_is_made(string platform)
         {
             var user = Api.NewUserWithTokenCard();
             var vrn = Api.VRN(user);
@@ -135,7 +137,7 @@ namespace QuariTor.Tests
                 Assert.StartsWith("== Pay permit ==", await phone.Do("tap Continue"));
                 Assert.Contains("Success!\nNew permit has been Added.", await PayOnCardPage(phone, await phone.Do("tap Pay By Card"), paid: true));
                 Assert.Contains("Seafront Pay and Display", await phone.Do("tap Continue"));
-            });
+            }, platform: platform);
             Assert.Equal(new[] { false, true }, Api.Store.Permits.Where(x => x.VRN == vrn).Select(x => x.Cost > 0));
         }
 
