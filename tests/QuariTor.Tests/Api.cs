@@ -115,6 +115,17 @@ namespace QuariTor.Tests
             Assert.Equal(JsonValueKind.Null, saved.GetProperty("errorText").ValueKind);
         }
 
+        /// <summary>
+        /// From the permit list: Add Permit, the site with that code, Next: the site's durations.
+        /// </summary>
+        public static async Task<string> Durations(this Phone.Phone phone, string site)
+        {
+            await phone.Do("tap normal.png");
+            await phone.Do("tap Location");
+            await phone.Do("tap " + site);
+            return await phone.Do("tap Next");
+        }
+
         public static async Task<string> SignIn(this Phone.Phone phone, string user, string password = "Secret1")
         {
             await phone.Do($"type Phone {user}");

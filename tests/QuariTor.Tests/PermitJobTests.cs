@@ -95,10 +95,7 @@ namespace QuariTor.Tests
             PhoneRun.Fresh(Api.Url, async phone =>
             {
                 await phone.SignIn(user);
-                await phone.Do("tap normal.png");
-                await phone.Do("tap Location");
-                await phone.Do("tap QT02");
-                await phone.Do("tap Next");
+                await phone.Durations("QT02");
                 await phone.Do("tap 3h");
                 var screen = await phone.Do("tap Next");
                 Assert.Contains("Information!\nThe maximum stay at this location is 3h. Your permit will end at ", screen);
@@ -121,10 +118,7 @@ namespace QuariTor.Tests
             PhoneRun.Fresh(Api.Url, async phone =>
             {
                 await phone.SignIn(user);
-                await phone.Do("tap normal.png");
-                await phone.Do("tap Location");
-                await phone.Do("tap QT02");
-                await phone.Do("tap Next");
+                await phone.Durations("QT02");
                 var screen = await phone.Do("tap Next");
                 Assert.Contains("£ 0.00\nNote: Your settings include SMS charges\n**** **** **** 1111\n12/30", screen);
                 Assert.Contains("Success!\nNew permit has been Added.", await phone.Do("tap Pay By Card"));
@@ -148,10 +142,7 @@ namespace QuariTor.Tests
             PhoneRun.Fresh(Api.Url, async phone =>
             {
                 await phone.SignIn(user);
-                await phone.Do("tap normal.png");
-                await phone.Do("tap Location");
-                await phone.Do("tap QT01");
-                Assert.Contains("<7 Days>\n<1 Month>", await phone.Do("tap Next"));
+                Assert.Contains("<7 Days>\n<1 Month>", await phone.Durations("QT01"));
                 await phone.Do("tap 7 Days");
                 Assert.Contains("£ 35.00", await phone.Do("tap Next"));
                 Assert.Contains("Success!\nNew permit has been Added.", await PayOnCardPage(phone, await phone.Do("tap Pay By Card"), paid: true));

@@ -87,10 +87,7 @@ namespace QuariTor.Tests
         {
             await phone.Do("menu");
             await phone.Do("tap Park");
-            await phone.Do("tap normal.png");
-            await phone.Do("tap Location");
-            await phone.Do("tap QT03");
-            await phone.Do("tap Next");
+            await phone.Durations("QT03");
             return await phone.Do("tap Next");
         }
 

@@ -35,8 +35,9 @@ namespace BelsaDex.Tariff
         /// <summary>
         /// Prices a stay of the given minutes with the first available item that covers it, else
         /// the longest one. The end is the start plus the item's minutes, or the end of the day when
-        /// valid till midnight, held to the slot's end unless the item rolls over, and to the cap
-        /// counted from the start of the whole permit. Returns null when no item is available.
+        /// valid till midnight, held to the slot's end unless the item can roll over into the next
+        /// slot, and to the item's cap counted from the start of the whole permit (the extended one
+        /// when extending). Returns null when no item is available.
         /// </summary>
         public TariffItemModel GetTariffByDuration(int minutes, SiteTariffSlotModel siteTariffSlotModel, DateTime startTime, bool isForExtend, List<SimpleTariffItemModel> listOfTariffItemsUsedToday, DateTime? entirePermitStarTime)
         {
