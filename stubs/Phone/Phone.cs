@@ -20,6 +20,7 @@ namespace QuariTor.Phone
     {
         static Phone s_current;
         readonly StringBuilder _log = new();
+        UiLoop _loop;
         Page _shown;
         bool _scanning;
 
@@ -53,7 +54,7 @@ namespace QuariTor.Phone
                 MessagingCenter.Unsubscribe<Net.AuthenticatedHttpClientHandler>(s_current.App, "UnauthorizedEvent");
                 await PopupNavigation.PopAllAsync();
             }
-            var phone = s_current = new Phone { Platform = HeadlessPlatform.Install(loop) };
+            var phone = s_current = new Phone { _loop = loop, Platform = HeadlessPlatform.Install(loop) };
             phone.Platform.RuntimePlatform = platform;
             phone.Platform.OnOpenUri = uri => phone._log.AppendLine($"open: {uri}");
             DependencyService.Register<IMessage, Toast>();
@@ -61,7 +62,7 @@ namespace QuariTor.Phone
             phone.App = new App(link);
             HeadlessPlatform.Attach(phone.App);
             phone.App.SendStart();
-            await phone.Settle(loop);
+            await phone.Settle();
             return phone;
         }
 
@@ -89,11 +90,11 @@ namespace QuariTor.Phone
             public static CreditCardModel Card { get; set; }
         }
 
-        async Task Settle(UiLoop loop)
+        async Task Settle()
         {
             for (var i = 0; i < 10; i++)
             {
-                if (!await loop.Idle())
+                if (!await _loop.Idle())
                     _log.AppendLine("(the app is still busy)");
                 var page = CurrentPage();
                 if (page == _shown)
@@ -132,11 +133,11 @@ namespace QuariTor.Phone
                     default: _log.AppendLine($"? unknown action: {parts[0]}"); break;
                 }
             }
-            catch (ActionException e)
+            catch (Exception e) when (e is ActionException || e is FormatException)
             {
                 _log.AppendLine($"? {e.Message}");
             }
-            await Settle((UiLoop)SynchronizationContext.Current);
+            await Settle();
             var shown = _log + Screen();
             _log.Clear();
             return shown;
