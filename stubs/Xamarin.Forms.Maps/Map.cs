@@ -39,7 +39,6 @@ namespace Xamarin.Forms.Maps
         }
 
         public double Meters { get; }
-        public double Miles => Meters / 1609.344;
 
         public static Distance FromMiles(double miles) => new Distance(miles * 1609.344);
     }

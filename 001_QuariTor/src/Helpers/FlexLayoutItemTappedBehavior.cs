@@ -22,13 +22,6 @@ namespace QuariTor.Helpers
             bindable.ChildAdded += OnItemAdded;
         }
 
-        protected override void OnDetachingFrom(FlexLayout bindable)
-        {
-            bindable.BindingContextChanged -= OnLayoutBindingContextChanged;
-            bindable.ChildAdded -= OnItemAdded;
-            base.OnDetachingFrom(bindable);
-        }
-
         private void OnLayoutBindingContextChanged(object sender, EventArgs e)
         {
             BindingContext = ((FlexLayout)sender).BindingContext;
