@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
+using Xamarin.Forms;
 using Xunit;
 
 namespace QuariTor.Tests
@@ -27,8 +28,17 @@ namespace QuariTor.Tests
             return await phone.Do("web " + VehicleAndCardJobTests.PostCardPage(screen, "", ""));
         }
 
+        /// <summary>
+        /// The UK time that the app reads, set by a test.
+        /// </summary>
+        class UkClock : BelsaDex.Dependency.UkDateTimeNow
+        {
+            public DateTime At;
+            public DateTime GetUkDateTimeNow() => At;
+        }
+
         [Fact]
-        public void The_permit_list_shows_active_and_prepaid_permits_after_the_sync()
+        public void The_permit_list_shows_active_and_prepaid_permits_after_the_sync_until_they_end()
         {
             var user = Api.NewUserWithTokenCard();
             var vrn = Api.VRN(user);
@@ -43,6 +53,12 @@ namespace QuariTor.Tests
                 Assert.Contains($"- {vrn} | 29m | Start | {start:HH:mm}", screen);
                 Assert.DoesNotContain(Tomorrow9.ToString("dd MMM yyyy"), screen);
                 Assert.Contains($"- {vrn} | 30m | Start | 09:00 | {Tomorrow9:dd MMM yyyy} | End | 09:30", await phone.Do("tap Prepaid"));
+
+                await phone.Do("tap Active");
+                DependencyService.RegisterSingleton<BelsaDex.Dependency.UkDateTimeNow>(new UkClock { At = start.AddMinutes(31) });
+                screen = await phone.Do("wait 61");
+                Assert.Contains("<Prepaid>\n<normal.png>", screen);
+                Assert.DoesNotContain(vrn, screen);
             });
         }
 
@@ -224,6 +240,7 @@ namespace QuariTor.Tests
                 var screen = await phone.Do("tap Retry");
                 Assert.Contains($"- {vrn} | £ 0.00 | Start | 09:00 | {Tomorrow9:dd MMM yyyy}", screen);
                 Assert.True(screen.IndexOf(Tomorrow9.ToString("dd MMM yyyy")) < screen.IndexOf($"Start | {start:HH:mm}"));
+                Assert.DoesNotContain("EXTEND", screen);
             });
         }
 

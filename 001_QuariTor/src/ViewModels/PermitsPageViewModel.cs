@@ -138,21 +138,12 @@ namespace QuariTor.ViewModels
                 return permit;
             });
 
-            // The query runs again for each Count and ReplaceRange, and the service is called
-            // again for the current time on each run.
-            if (unActivePermit.Count() != 0)
-            {
-                // An empty result leaves the previous items in place, so a permit that has moved
-                // out of a list still shows until that list gets new items.
-                InactivePermits.ReplaceRange(unActivePermit);
-            }
-            if (activePermit.Count() != 0)
-            {
-                ActivePermits.ReplaceRange(activePermit);
-            }
+            // Each list takes its new result, empty or not, so a permit that has ended leaves it.
+            // The service is called again for the current time as each query runs.
+            InactivePermits.ReplaceRange(unActivePermit);
+            ActivePermits.ReplaceRange(activePermit);
 
-            // Worked out from the collections after the updates, so old items kept from before
-            // count as results.
+            // Worked out from the collections after the updates.
             NoResults = !InactivePermits.Any() && !ActivePermits.Any();
             IsBusy = false;
         }
