@@ -85,7 +85,7 @@ namespace BelsaDex
         }
 
         /// <summary>
-        /// Text form for logs; note it includes the CVV value as entered.
+        /// Text form for logs; the CVV is left out.
         /// </summary>
         public override string ToString()
         {
@@ -94,8 +94,7 @@ namespace BelsaDex
                    $"SelectedLocationId:{SelectedLocationId}," +
                    $"SelectedVehicleId:{SelectedVehicleId}," +
                    $"SelectedCreditCardId:{SelectedCreditCardId}," +
-                   $"PermitIdToExtend:{PermitIdToExtend}," +
-                   $"CVV:{CVV}";
+                   $"PermitIdToExtend:{PermitIdToExtend}";
         }
     }
 }
