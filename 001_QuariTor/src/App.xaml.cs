@@ -130,7 +130,7 @@ namespace QuariTor
 
             var currentMainPage = Application.Current.MainPage;
 
-            var isAddPermitPage = currentMainPage.Navigation.NavigationStack.Any(page => page is AddPermitPage2);
+            var isAddPermitPage = ((currentMainPage as MasterDetailPage)?.Detail ?? currentMainPage).Navigation.NavigationStack.Any(page => page is AddPermitPage2);
             var isLoginPage = currentMainPage.Navigation.NavigationStack.Any(page => page is LoginPage);
 
             // While the login page is on the stack, the link is stored on it instead of being

@@ -57,10 +57,9 @@ namespace QuariTor.ViewModels
                 SetProperty(ref _location, value);
                 ValidateLocation();
                 IsLocationSelected = value != null;
-                // Blank address lines still add their separating spaces, e.g. "1 Main St" with two
-                // null lines gives "1 Main St  ". That text is not empty, so the address stays
-                // visible whenever a location is set.
-                FullAddress = Location?.AddressLine1?.Trim() + " " + Location?.AddressLine2?.Trim() + " " + Location?.AddressLine3?.Trim();
+                // Blank address lines leave no separating spaces at the ends, so with no location
+                // the address is empty and hidden.
+                FullAddress = (Location?.AddressLine1?.Trim() + " " + Location?.AddressLine2?.Trim() + " " + Location?.AddressLine3?.Trim()).Trim();
                 FullAddressVisible = !string.IsNullOrEmpty(FullAddress);
                 ParkingInfoVisible = value != null && (!string.IsNullOrEmpty(value.ImportantParkingInfo));
             }

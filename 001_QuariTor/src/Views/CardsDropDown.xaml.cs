@@ -52,7 +52,7 @@ namespace QuariTor.Views
             var navigationPage = (NavigationPage) rootPage.Detail;
             rootPage.IsPresented = false;
 
-            if (!(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 1] is AddNewVehicle))
+            if (!(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 1] is AddCreditCard))
             {
                 var addVehicle = new AddCreditCard(new AddCreditCardViewModel(App.CreditCardsService), false);
                 addVehicle.OnCardSaved += async () =>

@@ -100,9 +100,9 @@ namespace QuariTor.Views
             MainMenu.IsPresented = false;
 
             // Pushes only when the page on top of the detail navigation stack is not
-            // AddNewVehicle. The casts above throw if the main page is not a MasterDetailPage
+            // AddCreditCard. The casts above throw if the main page is not a MasterDetailPage
             // wrapping a NavigationPage.
-            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AddNewVehicle))
+            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AddCreditCard))
             {
                 var addCreditCard = new AddCreditCard(new AddCreditCardViewModel(App.CreditCardsService), false);
                 // On save, the form is popped, and the list reloads when this page reappears.
@@ -121,7 +121,7 @@ namespace QuariTor.Views
             var CurrentPage = (NavigationPage)MainMenu.Detail;
             MainMenu.IsPresented = false;
 
-            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AddNewVehicle))
+            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AdvamAddCardPage))
             {
 
                 // The card-entry session is opened with a zero amount. The reference carries the

@@ -80,11 +80,10 @@ namespace QuariTor.Views
 
         public async void LoadPopup(PopupPage popupPage)
         {
-            // PopAllAsync is not awaited, so the push below can start before the old popups are
-            // gone.
+            // PopAllAsync is awaited, so the old popups are gone before the push below.
             if (Rg.Plugins.Popup.Services.PopupNavigation.PopupStack.Any())
             {
-                Rg.Plugins.Popup.Services.PopupNavigation.PopAllAsync();
+                await Rg.Plugins.Popup.Services.PopupNavigation.PopAllAsync();
             }
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popupPage);
         }
