@@ -120,6 +120,7 @@ namespace QuariTor.Phone
                     case "show": break;
                     case "tap": Tap(rest); break;
                     case "type": Type(rest); break;
+                    case "paste": var (pasted, clip) = Split<Entry>(rest); pasted.Text = clip; break;
                     case "pick": var (picker, item) = Split<Picker>(rest); picker.SelectedIndex = picker.Items.IndexOf(item); break;
                     case "toggle": var toggle = Find<Switch>(rest); toggle.IsToggled = !toggle.IsToggled; break;
                     case "date": var (datePicker, date) = Split<DatePicker>(rest); datePicker.Date = DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture); break;

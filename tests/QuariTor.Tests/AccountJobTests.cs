@@ -117,6 +117,8 @@ namespace QuariTor.Tests
                 await phone.Do("type New Password Reset12x");
                 Assert.Contains("The New Password and Confirmation Password do not match!", await phone.Do("type Confirm Password Reset12y"));
                 await phone.Do("type Confirm Password Reset12x");
+                Assert.Contains("The New Password and Confirmation Password do not match!", await phone.Do("type New Password Reset12z"));
+                await phone.Do("type New Password Reset12x");
                 Assert.Contains("Success!\nYour password was reset.", await phone.Do("tap Reset"));
                 await phone.Do("tap Continue");
                 Assert.StartsWith("== Parking ==", await phone.SignIn(user, "Reset12x"));

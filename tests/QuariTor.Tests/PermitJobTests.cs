@@ -40,8 +40,9 @@ namespace QuariTor.Tests
         [Fact]
         public void The_permit_list_shows_active_and_prepaid_permits_after_the_sync_until_they_end()
         {
-            var user = Api.NewUserWithTokenCard();
+            var user = Api.NewUser();
             var vrn = Api.VRN(user);
+            Api.Post<object>(user, "/api/vehicle/savevehicle", new { Vrn = vrn, VehicleType = 1, Active = true }).Wait();
             PhoneRun.Fresh(Api.Url, async phone =>
             {
                 Assert.Contains("== Parking ==\nNo permits added", await phone.SignIn(user));
@@ -55,6 +56,8 @@ namespace QuariTor.Tests
                 Assert.Contains($"- {vrn} | 30m | Start | 09:00 | {Tomorrow9:dd MMM yyyy} | End | 09:30", await phone.Do("tap Prepaid"));
 
                 await phone.Do("tap Active");
+                Assert.Contains("No credit card!", await phone.Do("tap normal.png"));
+                Assert.DoesNotContain("No credit card!", await phone.Do("tap AlertView"));
                 DependencyService.RegisterSingleton<BelsaDex.Dependency.UkDateTimeNow>(new UkClock { At = start.AddMinutes(31) });
                 screen = await phone.Do("wait 61");
                 Assert.Contains("<Prepaid>\n<normal.png>", screen);
@@ -99,6 +102,27 @@ namespace QuariTor.Tests
                 screen = await phone.Do("tap Continue");
                 Assert.Contains($"== Pay permit ==\n{vrn}\nStart\n09:00\n{Tomorrow9:dd MMM yyyy}\nEnd\n12:00\n{Tomorrow9:dd MMM yyyy}\nSame as if paid Until {Tomorrow9:dd/MM/yyyy} 11:00", screen);
                 Assert.Contains("QT03 Seafront Pay and Display\nTotal charges:\n£ 4.50", screen);
+
+                // On a phone whose zone is behind the UK, the start is still UK time and not in
+                // the future.
+                var zone = Environment.GetEnvironmentVariable("TZ");
+                Environment.SetEnvironmentVariable("TZ", "America/New_York");
+                TimeZoneInfo.ClearCachedData();
+                try
+                {
+                    await phone.Do("back");
+                    await phone.Do("back");
+                    var start = Time(await phone.Do("tap Next"), "Start\n");
+                    await phone.Do("tap 1h");
+                    screen = await phone.Do("tap Next");
+                    Assert.Contains($"== Pay permit ==\n{vrn}\nStart\n{start:hh\\:mm}\n", screen);
+                    Assert.Contains($"End\n{start + TimeSpan.FromHours(1):hh\\:mm}\n", screen);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TZ", zone);
+                    TimeZoneInfo.ClearCachedData();
+                }
             });
         }
 
@@ -143,6 +167,19 @@ namespace QuariTor.Tests
                 await VehicleAndCardJobTests.PayPage(phone);
                 screen = await phone.Do("tap Pay By Card");
                 Assert.StartsWith("== Pay by Card ==", screen);
+                var page = screen.Split("(web: ")[1].Split(')')[0];
+                Assert.Contains($"(web: {page})", await phone.Do("web " + page));
+                CrossConnectivity.Current.IsConnected = false;
+                try
+                {
+                    Assert.Contains("Error!\nPayment Failed - Error in Processing the Payment", await phone.Do("web " + Api.Url + "/mockendpointpaymentcompleteredde"));
+                }
+                finally
+                {
+                    CrossConnectivity.Current.IsConnected = true;
+                }
+                await phone.Do("tap Continue");
+                screen = await phone.Do("tap Pay By Card");
                 Assert.Contains("Error!\nPayment Failed - Error in Processing the Payment", await PayOnCardPage(phone, screen, paid: false));
                 Assert.StartsWith("== Pay permit ==", await phone.Do("tap Continue"));
                 Assert.Contains("Success!\nNew permit has been Added.", await PayOnCardPage(phone, await phone.Do("tap Pay By Card"), paid: true));

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace QuariTor.Tests
@@ -61,11 +62,13 @@ namespace QuariTor.Tests
                 Assert.Contains("toast: Card number is not valid!", await phone.Do("tap ADD PAYMENT CARD"));
                 await phone.Do("type Card number 411111111111");
                 Assert.Contains("toast: Card number is not valid!", await phone.Do("tap ADD PAYMENT CARD"));
-                await phone.Do("type Card number 4111111111111111");
+                await phone.Do("type Card number 4111-1111-1111-1111");
                 Assert.Contains("toast: Month is not valid!", await phone.Do("tap ADD PAYMENT CARD"));
+                await phone.Do("type mm/yy ab12");
+                Assert.Contains("toast: Expiry date is not valid!", await phone.Do("tap ADD PAYMENT CARD"));
                 await phone.Do("type mm/yy 0120");
                 Assert.Contains("toast: Expiry date must be in the future", await phone.Do("tap ADD PAYMENT CARD"));
-                await phone.Do("type mm/yy 1230");
+                await phone.Do("paste mm/yy 1230");
                 Assert.Contains("Success!\nCredit card has been Added.", await phone.Do("tap ADD PAYMENT CARD"));
                 Assert.Contains("Cards on File\n- **** **** **** 1111 | 12/30", await phone.Do("tap Continue"));
 
@@ -112,8 +115,21 @@ namespace QuariTor.Tests
                 await phone.SignIn(user);
                 await PayPage(phone);
                 var screen = await phone.Do("tap Pay By Card");
-                Assert.Contains("(web: " + Api.Url + "/advam/page?sessionId=", screen);
+                var page = screen.Split("(web: ")[1].Split(')')[0];
+                Assert.StartsWith(Api.Url + "/advam/page?sessionId=", page);
+                Assert.Contains($"(web: {page})", await phone.Do("web " + page));
                 Assert.Contains("You did not continue with the credit card saving", await phone.Do("web " + screen.Split("(web: ")[1].Split("page?")[0] + "mockendpointinsercardcompleteredde"));
+                await phone.Do("tap Continue");
+                await phone.Do("tap Pay By Card");
+                CrossConnectivity.Current.IsConnected = false;
+                try
+                {
+                    Assert.Contains("Card saving Failed - Error in Saving Credit Card", await phone.Do("web " + Api.Url + "/mockendpointinsercardcompleteredde"));
+                }
+                finally
+                {
+                    CrossConnectivity.Current.IsConnected = true;
+                }
                 await phone.Do("tap Continue");
 
                 screen = await phone.Do("tap Pay By Card");

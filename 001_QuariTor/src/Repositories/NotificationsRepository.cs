@@ -19,11 +19,11 @@ namespace QuariTor.Repositories
         public Task Save(NotificationSettingsModel notifications)
         {
             // Flushing after the insert writes the change to disk straight away; the flush runs
-            // even if the insert failed.
+            // even if the insert failed, and the insert's failure is then passed on.
             return BlobCache.UserAccount
             .InsertObject("notification", notifications)
             .ToTask()
-            .ContinueWith(task => BlobCache.UserAccount.Flush().Wait());
+            .ContinueWith(task => { BlobCache.UserAccount.Flush().Wait(); task.GetAwaiter().GetResult(); });
 
         }
     }

@@ -25,7 +25,7 @@ namespace QuariTor.Repositories
             return BlobCache.UserAccount
             .InsertObject("permit" + permit.PermitId, permit)
             .ToTask()
-            .ContinueWith(_ => BlobCache.UserAccount.Flush().Wait());
+            .ContinueWith(task => { BlobCache.UserAccount.Flush().Wait(); task.GetAwaiter().GetResult(); });
         }
 
         public Task<Unit> Remove(PermitDisplayModel permit)

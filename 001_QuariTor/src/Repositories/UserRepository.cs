@@ -20,7 +20,7 @@ namespace QuariTor.Repositories
             return BlobCache.UserAccount
             .InsertObject("user", user)
             .ToTask()
-            .ContinueWith(task => BlobCache.UserAccount.Flush().Wait());
+            .ContinueWith(task => { BlobCache.UserAccount.Flush().Wait(); task.GetAwaiter().GetResult(); });
         }
 
         public Task<Unit> RemoveCurrentUser()

@@ -81,11 +81,10 @@ namespace QuariTor.Services
 			return _apiRepository.GetAllLocationsWithRecent();
 		}
 
-		public Task<IEnumerable<LocationModel>> GetLocations()
+		public async Task<IEnumerable<LocationModel>> GetLocations()
 		{
-			// With OnlyOnRanToCompletion, a failed inner task cancels this continuation, so
-			// callers see a cancellation instead of the original exception.
-			return _apiRepository.GetLocations().ContinueWith(task => task.Result.ListOfLocations.AsEnumerable(), TaskContinuationOptions.OnlyOnRanToCompletion);
+			// A failed request reaches the caller with its own exception.
+			return (await _apiRepository.GetLocations()).ListOfLocations.AsEnumerable();
 		}
 
 		public Task<LocationListModel> GetLocationByProximity(LocationModel locationModel)

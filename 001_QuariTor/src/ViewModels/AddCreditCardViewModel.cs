@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using QuariTor.Helpers;
@@ -145,15 +146,15 @@ namespace QuariTor.ViewModels
             IsBusy = true;
 
             //Get expirydate
-            string month = ExpiryDate.Substring(0, 2);
-            // Assumes the validated MM/YY format and a 21st-century year, e.g. "07/27" gives month
-            // 7, year 2027.
-            string year = "20" + ExpiryDate.Substring(3, 2);
+            string month = ExpiryDate.Replace("/", string.Empty).Substring(0, 2);
+            // Read as validated, without the slash, with a 21st-century year, e.g. "07/27" or
+            // "0727" gives month 7, year 2027.
+            string year = "20" + ExpiryDate.Replace("/", string.Empty).Substring(2, 2);
 
             int monthInt = int.Parse(month);
             int yearInt = int.Parse(year);
 
-            CardNumber = CardNumber.Replace(" ", string.Empty);
+            CardNumber = NormalizeCardNumber(CardNumber);
 
             try
             {
@@ -274,8 +275,8 @@ namespace QuariTor.ViewModels
                 return;
             }
 
-            //expiry date can only be 4 characters
-            if (date.Length != 4)
+            //expiry date can only be 4 digits
+            if (date.Length != 4 || !date.All(char.IsDigit))
             {
                 ExpiryDateValidation = "Expiry date is not valid!";
                 showExpiryError = true;
@@ -283,7 +284,6 @@ namespace QuariTor.ViewModels
             }
 
             string month = date.Substring(0, 2);
-            // Four characters that are not all digits make int.Parse throw here.
             int monthInt = int.Parse(month);
 
             //month must be between 1 and 12
@@ -304,7 +304,7 @@ namespace QuariTor.ViewModels
 
 
             //exirydate cannot be in the past
-            if (cardExpiration <= DateTime.Now)
+            if (cardExpiration < DateTime.Now.Date)
             {
                 ExpiryDateValidation = "Expiry date must be in the future";
                 showExpiryError = true;

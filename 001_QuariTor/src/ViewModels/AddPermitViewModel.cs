@@ -348,8 +348,8 @@ namespace QuariTor.ViewModels
             StartDate = StartDate.Date + StartTime;
             EndDate = EndDate.Date + EndTime;
 
-            // Minimum START DATE can be 10 minutes ahead
-            if (StartDate >= DateTime.Now.AddMinutes(10))
+            // Minimum START DATE can be 10 minutes ahead of UK time, which the start is reset from
+            if (StartDate >= DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow().AddMinutes(10))
             {
                 this.StartDateIsInTheFuture?.Invoke();
                 return;
@@ -380,9 +380,8 @@ namespace QuariTor.ViewModels
                         throw new ApiException("Car not found!");
                     }
 
-                    var location = await _apiService.GetLocations().ContinueWith(task =>
-                        task.Result.DefaultIfEmpty().FirstOrDefault(model => model != null && model.LocationCode == Location.LocationCode),
-                        TaskContinuationOptions.OnlyOnRanToCompletion);
+                    var location = (await _apiService.GetLocations())
+                        .DefaultIfEmpty().FirstOrDefault(model => model != null && model.LocationCode == Location.LocationCode);
                     if (location != null)
                     {
                         Location = location;
@@ -397,8 +396,9 @@ namespace QuariTor.ViewModels
                 var newPermitRequestModel = new NewPermitRequestModel
                 {
                     LocationId = Location.Id,
-                    StartDateTime = StartDate,
-                    EndDateTime = EndDate,
+                    // UK times, sent without the device's zone
+                    StartDateTime = DateTime.SpecifyKind(StartDate, DateTimeKind.Unspecified),
+                    EndDateTime = DateTime.SpecifyKind(EndDate, DateTimeKind.Unspecified),
                     IsForExtend = ExtendPermitId != null,
                     TimeType = 0,
                     StartTimeForBlock = DateTime.Now,
@@ -467,9 +467,11 @@ namespace QuariTor.ViewModels
         /// <param name="seconds"></param>
         public void AddHours(long seconds)
         {
-            // The end time is measured from device now, not from the chosen start, and the end
-            // date is left as it is.
-            EndTime = DateTime.Now.AddSeconds(seconds).TimeOfDay;
+            // The end is measured from device now, not from the chosen start; its date moves with
+            // it past midnight.
+            var end = DateTime.Now.AddSeconds(seconds);
+            EndDate = end.Date;
+            EndTime = end.TimeOfDay;
         }
 
         public void ChangedToCustom() {

@@ -74,8 +74,8 @@ namespace QuariTor.ViewModels
             set
             {
                 SetProperty(ref _vehicleModel, value);
-                // Assigning any model, including the blank one the constructor creates, sets
-                // IsReadOnly, and nothing in this class clears it again.
+                // Assigning a model sets IsReadOnly, and nothing in this class clears it again;
+                // the blank model of the constructor is set on the field, so the form stays open.
                 IsReadOnly = true;
             }
         }
@@ -104,7 +104,7 @@ namespace QuariTor.ViewModels
             // IsReadOnly is still false at this point, so a blank VehicleModel is always created
             // and the VehicleType and plate checks never see a null model.
             if (!IsReadOnly) {
-                VehicleModel = new VehicleModel();
+                _vehicleModel = new VehicleModel();
             }
             AddVehicleCommand = new Command(async () => await AddVehicle());
         }

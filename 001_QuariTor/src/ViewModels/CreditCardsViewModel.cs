@@ -86,7 +86,8 @@ namespace QuariTor.ViewModels
         }
 
         /// <summary>
-        /// An exception from GetAll leaves IsBusy true, which blocks every later load and delete.
+        /// An exception from GetAll is only logged, and IsBusy is cleared for later loads and
+        /// deletes.
         /// </summary>
         private async Task Load()
         {
@@ -96,11 +97,21 @@ namespace QuariTor.ViewModels
             }
 
             IsBusy = true;
-            var c = await _cardService.GetAll();
-            _cards.Clear();
-            CardsList.Clear();
-            CardsList.AddRange(c);
-            IsBusy = false;
+            try
+            {
+                var c = await _cardService.GetAll();
+                _cards.Clear();
+                CardsList.Clear();
+                CardsList.AddRange(c);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
 
             // NoResults is set only after the list is refilled, so the empty state reflects the
             // new data.

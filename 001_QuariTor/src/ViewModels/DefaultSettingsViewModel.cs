@@ -50,10 +50,17 @@ namespace QuariTor.ViewModels
 
         private async Task Load()
         {
-            // If GetDefault returns null, a later save fails on Card.Id or Vehicle.Id and the
-            // generic error message is reported.
-            Vehicle = await _vehicleService.GetDefault();
-            Card = await _cardsService.GetDefault();
+            // If GetDefault returns null or fails, a later save fails on Card.Id or Vehicle.Id
+            // and the generic error message is reported.
+            try
+            {
+                Vehicle = await _vehicleService.GetDefault();
+                Card = await _cardsService.GetDefault();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
         }
         
         async Task SaveSettings()

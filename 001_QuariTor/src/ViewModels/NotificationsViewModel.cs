@@ -87,11 +87,18 @@ namespace QuariTor.ViewModels
 
         private async Task Load()
         {
-            NotificationSettingsModel = await _notificationService.GetNotification();
-            // These assignments write the model's own values back to it, which only raises the
-            // change notifications for the bound fields.
-            PhoneNumber = NotificationSettingsModel.PhoneNumber;
-            Email = NotificationSettingsModel.Email;
+            try
+            {
+                NotificationSettingsModel = await _notificationService.GetNotification();
+                // These assignments write the model's own values back to it, which only raises
+                // the change notifications for the bound fields.
+                PhoneNumber = NotificationSettingsModel.PhoneNumber;
+                Email = NotificationSettingsModel.Email;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
         }
 
         private async Task Save()

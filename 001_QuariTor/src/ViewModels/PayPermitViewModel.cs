@@ -244,8 +244,15 @@ namespace QuariTor.ViewModels
 
         public async void SetNotifictaionWarning()
         {
-            var notification = await App.NotificationService.GetNotification();
-            this.ShowSMSWarning = notification.ConfirmationSMS || notification.ExpiryReminderSMS;
+            try
+            {
+                var notification = await App.NotificationService.GetNotification();
+                this.ShowSMSWarning = notification.ConfirmationSMS || notification.ExpiryReminderSMS;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
         }
 
         #endregion

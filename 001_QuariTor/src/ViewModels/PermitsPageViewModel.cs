@@ -107,9 +107,20 @@ namespace QuariTor.ViewModels
             }
             IsBusy = true;
 
-            // An exception in this method leaves IsBusy true, which blocks later loads.
-            IEnumerable<PermitDisplayModel> permits = await _permitService.GetAll();
-            IEnumerable<VehicleModel> vehicles = await _vehicleService.GetAll();
+            // A failed read is only logged, and clears IsBusy so that later loads run.
+            IEnumerable<PermitDisplayModel> permits;
+            IEnumerable<VehicleModel> vehicles;
+            try
+            {
+                permits = await _permitService.GetAll();
+                vehicles = await _vehicleService.GetAll();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                IsBusy = false;
+                return;
+            }
             IEnumerable<string> vehiclesVrn = vehicles.Select(vehicle => { return vehicle.VRN; });
             DateTime dateTimeNow = DependencyService.Get<UkDateTimeNow>().GetUkDateTimeNow();
 

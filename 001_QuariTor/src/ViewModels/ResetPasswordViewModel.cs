@@ -76,7 +76,7 @@ namespace QuariTor.ViewModels
             {
                 await _apiService.ResetPassword(new ResetPasswordModel
                 {
-                    ConfirmPassword = NewPassword,
+                    ConfirmPassword = RepeatePassword,
                     NewPassword = NewPassword,
                     Email = Email,
                     ReturnToken = Token
@@ -101,7 +101,7 @@ namespace QuariTor.ViewModels
         public void ValidateNewPassword(string password)
         {
             NewPasswordValidation = ValidatePassword(password);
-            IsActiveSaveButton();
+            ValidateRepeatePassword();
         }
 
         public void ValidateRepeatePassword()

@@ -85,7 +85,16 @@ namespace QuariTor.ViewModels
 
         private async Task Load()
         {
-            IEnumerable<VehicleModel> newVehicles = await _vehicleService.GetAll();
+            IEnumerable<VehicleModel> newVehicles;
+            try
+            {
+                newVehicles = await _vehicleService.GetAll();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                return;
+            }
 
             // _vehicles is the backing field of Vehicles, so this call and the next one clear the
             // same collection unless Vehicles has been replaced.

@@ -92,6 +92,9 @@ namespace QuariTor.Views
                 await Navigation.PushAsync(page);
             };
 
+            // The width is known once the frame is laid out, which may come after OnAppearing.
+            durationFrame.SizeChanged += (sender, args) => SetDurationItemWidth();
+
             _endDatePicker.DateSelected += (sender, args) =>
             {
                 _viewModel.EndDate = args.NewDate;
@@ -306,8 +309,8 @@ namespace QuariTor.Views
         /// </summary>
         private void SetDurationItemWidth()
         {
-            // Width is only known after layout, so this runs from OnAppearing. It returns -1 if
-            // the frame has not been measured yet.
+            // Width is only known after layout, so this runs from OnAppearing and again when the
+            // frame's size changes. It reads -1 if the frame has not been measured yet.
             var parentWidth = durationFrame.Width;
             var spacing = 10.0;
             var numberOfItemsPerLine = 3.0;

@@ -50,9 +50,13 @@ namespace QuariTor.Views
             // The URL is read before Source is replaced below, because that replacement itself
             // raises another Navigating event.
             string url = e.Url;
+            // The frame's own pages and the spinner navigate on; only the completion URL goes
+            // further.
+            if (!url.Contains("mockendpointinsercardcompleteredde"))
+                return;
             IsBusy = true;
 
-            // Any navigation swaps the frame for a local "Saving Card Details" spinner, so the
+            // The completion swaps the frame for a local "Saving Card Details" spinner, so the
             // card form is not visible while the session is checked.
             AddCardIFrameWebView.Source = new HtmlWebViewSource()
             {
@@ -108,8 +112,8 @@ namespace QuariTor.Views
                     var error = $"Error in Saving Credit Card";
 
                     // Status is compared case-insensitively, so "cancelled" and "CANCELLED" both
-                    // pick the cancel message.
-                    if (successModel.Status.Equals("Cancelled", StringComparison.OrdinalIgnoreCase))
+                    // pick the cancel message; a failed query has none.
+                    if (string.Equals(successModel.Status, "Cancelled", StringComparison.OrdinalIgnoreCase))
                     {
                         error = $" You did not continue with the credit card saving";
                     }

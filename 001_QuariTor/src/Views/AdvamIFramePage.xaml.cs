@@ -46,9 +46,13 @@ namespace QuariTor.Views
             // Captured before Source is replaced, since the replacement raises Navigating again
             // with a different URL.
             string url = e.Url;
+            // The frame's own pages and the spinner navigate on; only the completion URL goes
+            // further.
+            if (!url.Contains("mockendpointpaymentcompleteredde"))
+                return;
             this.IsBusy = true;
 
-            // Any navigation shows a local "Processing Payment" spinner in place of the payment
+            // The completion shows a local "Processing Payment" spinner in place of the payment
             // frame.
             IFrameWebView.Source = new HtmlWebViewSource()
             {
@@ -103,9 +107,9 @@ namespace QuariTor.Views
                 {
                     var error = $"Error in Processing the Payment";
 
-                    // A cancelled session gets its own message; every other failure uses the
-                    // generic payment error.
-                    if (successModel.Status.Equals("Cancelled", StringComparison.OrdinalIgnoreCase))
+                    // A cancelled session gets its own message; every other failure, a failed query
+                    // among them, uses the generic payment error.
+                    if (string.Equals(successModel.Status, "Cancelled", StringComparison.OrdinalIgnoreCase))
                     {
                         error = $" You cancelled the payment";
                     }

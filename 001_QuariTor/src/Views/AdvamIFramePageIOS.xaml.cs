@@ -49,7 +49,7 @@ namespace QuariTor.Views
             }
             else
             {
-                var error = result.Status.Equals("Cancelled", StringComparison.OrdinalIgnoreCase) ? " You cancelled the payment" : "Error in Processing the Payment";
+                var error = string.Equals(result.Status, "Cancelled", StringComparison.OrdinalIgnoreCase) ? " You cancelled the payment" : "Error in Processing the Payment";
                 popup.ShowAlert("Error!", "Payment Failed - " + error);
                 popup.SetNeutralButton("Continue", async () =>
                 {

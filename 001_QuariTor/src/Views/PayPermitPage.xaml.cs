@@ -38,7 +38,7 @@ namespace QuariTor.Views
 		private async void OnPayFailed(string error)
 		{
 			var nextAlertViewPopup = new AlertViewPopup();
-			nextAlertViewPopup.ShowAlert("Success!", error);
+			nextAlertViewPopup.ShowAlert("Error!", error);
 			nextAlertViewPopup.SetNeutralButton("Continue");
 			LoadPopup(nextAlertViewPopup);
 

@@ -97,7 +97,7 @@ namespace QuariTor.Views
 				if (_viewModel.ActivePermits.Any(x => x.EndTime < now))
 				{
 					
-					_timer.Dispose();
+					_timer?.Dispose();
 					_timer = null;
 					MessagingCenter.Send(App.SyncService, "synced");
 
@@ -155,9 +155,6 @@ namespace QuariTor.Views
 
 		private async void OnAddPermitClicked(object sender, EventArgs e)
 		{
-			// The timer stops before any navigation. OnAppearing starts it again when the page
-			// returns.
-			EndTimer();
 			var addPermitPage =
 				new AddPermitPage(new AddPermitViewModel(App.VehicleService, App.ApiRepository));
 			addPermitPage.PermitSaved += async () =>
@@ -173,6 +170,9 @@ namespace QuariTor.Views
 			{
 				if (await _viewModel.HasAnyCards())
 				{
+					// The timer stops before navigating on; an alert leaves it running on this
+					// page. OnAppearing starts it again when the page returns.
+					EndTimer();
 					await Navigation.PushAsync(addPermitPage);
 				}
 				else

@@ -8,7 +8,7 @@ using Hsp = Android.Graphics.Drawables.Shapes.RoundRectShape;
 using ShapeP = Android.Graphics.Drawables.Shapes.PathShape;
 
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(QuariTor.Droid.Renderers.ButtonXCompatRenderer), typeof(Xamarin.Forms.Platform.Android.AppCompat.ButtonRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(QuariTor.Views.ButtonX), typeof(QuariTor.Droid.Renderers.ButtonXCompatRenderer))]
 namespace QuariTor.Droid.Renderers
 {
     public sealed class ButtonXCompatRenderer : Xamarin.Forms.Platform.Android.AppCompat.ButtonRenderer
