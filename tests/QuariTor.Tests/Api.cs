@@ -6,6 +6,7 @@ using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using ApiServer;
+using Plugin.Connectivity;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using System.Text.Json;
@@ -124,6 +125,22 @@ namespace QuariTor.Tests
             await phone.Do("tap Location");
             await phone.Do("tap " + site);
             return await phone.Do("tap Next");
+        }
+
+        /// <summary>
+        /// Runs one action with the phone offline.
+        /// </summary>
+        public static async Task<string> Offline(this Phone.Phone phone, string action)
+        {
+            CrossConnectivity.Current.IsConnected = false;
+            try
+            {
+                return await phone.Do(action);
+            }
+            finally
+            {
+                CrossConnectivity.Current.IsConnected = true;
+            }
         }
 
         public static async Task<string> SignIn(this Phone.Phone phone, string user, string password = "Secret1")

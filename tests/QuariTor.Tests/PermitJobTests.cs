@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xunit;
 
@@ -169,15 +168,7 @@ namespace QuariTor.Tests
                 Assert.StartsWith("== Pay by Card ==", screen);
                 var page = screen.Split("(web: ")[1].Split(')')[0];
                 Assert.Contains($"(web: {page})", await phone.Do("web " + page));
-                CrossConnectivity.Current.IsConnected = false;
-                try
-                {
-                    Assert.Contains("Error!\nPayment Failed - Error in Processing the Payment", await phone.Do("web " + Api.Url + "/mockendpointpaymentcompleteredde"));
-                }
-                finally
-                {
-                    CrossConnectivity.Current.IsConnected = true;
-                }
+                Assert.Contains("Error!\nPayment Failed - Error in Processing the Payment", await phone.Offline("web " + Api.Url + "/mockendpointpaymentcompleteredde"));
                 await phone.Do("tap Continue");
                 screen = await phone.Do("tap Pay By Card");
                 Assert.Contains("Error!\nPayment Failed - Error in Processing the Payment", await PayOnCardPage(phone, screen, paid: false));
@@ -265,15 +256,7 @@ namespace QuariTor.Tests
             {
                 await phone.SignIn(user);
                 await phone.Do("menu");
-                CrossConnectivity.Current.IsConnected = false;
-                try
-                {
-                    Assert.Contains("Error!\nNo Internet connection! Please check internet connection\n<Cancel>\n<Retry>", await phone.Do("tap Permit History"));
-                }
-                finally
-                {
-                    CrossConnectivity.Current.IsConnected = true;
-                }
+                Assert.Contains("Error!\nNo Internet connection! Please check internet connection\n<Cancel>\n<Retry>", await phone.Offline("tap Permit History"));
                 var screen = await phone.Do("tap Retry");
                 Assert.Contains($"- {vrn} | £ 0.00 | Start | 09:00 | {Tomorrow9:dd MMM yyyy}", screen);
                 Assert.True(screen.IndexOf(Tomorrow9.ToString("dd MMM yyyy")) < screen.IndexOf($"Start | {start:HH:mm}"));

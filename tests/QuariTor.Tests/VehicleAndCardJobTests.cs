@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Plugin.Connectivity;
 using Xunit;
 
 namespace QuariTor.Tests
@@ -121,15 +120,7 @@ namespace QuariTor.Tests
                 Assert.Contains("You did not continue with the credit card saving", await phone.Do("web " + screen.Split("(web: ")[1].Split("page?")[0] + "mockendpointinsercardcompleteredde"));
                 await phone.Do("tap Continue");
                 await phone.Do("tap Pay By Card");
-                CrossConnectivity.Current.IsConnected = false;
-                try
-                {
-                    Assert.Contains("Card saving Failed - Error in Saving Credit Card", await phone.Do("web " + Api.Url + "/mockendpointinsercardcompleteredde"));
-                }
-                finally
-                {
-                    CrossConnectivity.Current.IsConnected = true;
-                }
+                Assert.Contains("Card saving Failed - Error in Saving Credit Card", await phone.Offline("web " + Api.Url + "/mockendpointinsercardcompleteredde"));
                 await phone.Do("tap Continue");
 
                 screen = await phone.Do("tap Pay By Card");

@@ -146,10 +146,11 @@ namespace QuariTor.ViewModels
             IsBusy = true;
 
             //Get expirydate
-            string month = ExpiryDate.Replace("/", string.Empty).Substring(0, 2);
+            string date = ExpiryDate.Replace("/", string.Empty);
+            string month = date.Substring(0, 2);
             // Read as validated, without the slash, with a 21st-century year, e.g. "07/27" or
             // "0727" gives month 7, year 2027.
-            string year = "20" + ExpiryDate.Replace("/", string.Empty).Substring(2, 2);
+            string year = "20" + date.Substring(2, 2);
 
             int monthInt = int.Parse(month);
             int yearInt = int.Parse(year);
