@@ -52,8 +52,7 @@ namespace QuariTor
             {
                 ContactModel user = await UserService.GetUser();
                 return user.Token;
-            })
-            { })
+            }))
             {
                 BaseAddress = new Uri(Environment.GetEnvironmentVariable("QUARITOR_API") ?? "https://api.example"),
                 Timeout = TimeSpan.FromSeconds(30),
@@ -89,13 +88,13 @@ namespace QuariTor
             // is lower-cased, so matching ignores case.
             MessagingCenter.Subscribe<App, AppLink>(this, "ResetPasswordEvent", async (sender, args) =>
             {
-                string host = args.Link.PathAndQuery.ToLower();
+                string pathAndQuery = args.Link.PathAndQuery.ToLower();
 
-                if (host.ToLower().Contains("/account/resetpassword"))
+                if (pathAndQuery.Contains("/account/resetpassword"))
                 {
                     await OpenResetPassword(args);
                 }
-                else if (host.ToLower().Contains("/extend"))
+                else if (pathAndQuery.Contains("/extend"))
                 {
                     await OpenExtendPermit(args);
                 }
@@ -169,12 +168,12 @@ namespace QuariTor
             {
                 addPermitPage.Permit = permit;
                 addPermitPage.SetDurations(await ApiService.GetDurationsList(permit));
-                var navigation = (currentMainPage as MasterDetailPage).Detail;
+                var detailPage = (currentMainPage as MasterDetailPage).Detail;
                 addPermitPage.PermitSaved += async () =>
                 {
-                    await navigation.Navigation.PopToRootAsync();
+                    await detailPage.Navigation.PopToRootAsync();
                 };
-                await navigation.Navigation.PushAsync(addPermitPage);
+                await detailPage.Navigation.PushAsync(addPermitPage);
             }
         }
 
@@ -196,9 +195,7 @@ namespace QuariTor
             var currentMainPage = Application.Current.MainPage;
 
             // A repeated reset link is ignored while the reset page is already shown.
-            var contains = currentMainPage.Navigation.NavigationStack.Any(page => page is ResetPassword);
-
-            if (contains)
+            if (currentMainPage.Navigation.NavigationStack.Any(page => page is ResetPassword))
                 return;
 
             // The user is logged out before the reset page opens.
@@ -226,9 +223,7 @@ namespace QuariTor
             {
                 // The login-page check stops repeated logouts from stacking login pages or
                 // clearing the user twice.
-                var contains = masterDetailPage.Detail.Navigation.NavigationStack.Any(page => page is LoginPage);
-
-                if (!contains)
+                if (!masterDetailPage.Detail.Navigation.NavigationStack.Any(page => page is LoginPage))
                 {
                     if (masterDetailPage.Detail.Navigation.NavigationStack.Count > 0)
                     {

@@ -19,7 +19,7 @@ namespace QuariTor.Repositories
         /// <summary>
         /// Returns Unit because the underlying cache removal is observable-based.
         /// </summary>
-        Task<Unit> Remove(CreditCardModel vehicle);
+        Task<Unit> Remove(CreditCardModel card);
 
         #endregion
     }

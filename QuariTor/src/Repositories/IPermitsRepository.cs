@@ -7,15 +7,15 @@ using BelsaDex.Tariff;
 namespace QuariTor.Repositories
 {
     /// <summary>
-    /// Local store of permits for display; parameters named vehicle take permits.
+    /// Local store of permits for display.
     /// </summary>
     public interface IPermitsRepository
     {
         #region Public Methods
 
         Task<IEnumerable<PermitDisplayModel>> GetAll();
-        Task Save(PermitDisplayModel vehicle);
-        Task<Unit> Remove(PermitDisplayModel vehicle);
+        Task Save(PermitDisplayModel permit);
+        Task<Unit> Remove(PermitDisplayModel permit);
         /// <summary>
         /// Looks up by permit id within the cached set.
         /// </summary>

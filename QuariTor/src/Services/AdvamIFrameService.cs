@@ -95,10 +95,10 @@ namespace QuariTor.Services
                 {
                     // First throws if the permit is not stored locally, and that error is logged
                     // and rethrown like a failed save.
-                    var newPermitModel = (await _permitRepository.GetAll()).First(model => model.PermitId == permit.Id.Value);
+                    var storedPermit = (await _permitRepository.GetAll()).First(model => model.PermitId == permit.Id.Value);
                     // Value throws if the server returned no end date.
-                    newPermitModel.EndTime = newPermit.PermitEndDate.Value;
-                    await _permitRepository.Save(newPermitModel);
+                    storedPermit.EndTime = newPermit.PermitEndDate.Value;
+                    await _permitRepository.Save(storedPermit);
                 }
 
             }
@@ -200,9 +200,9 @@ namespace QuariTor.Services
                 var newPermit = await _apiRepository.SavePermitHelperNoPayment(newPermitModelbase);
                 if (permit.Id.HasValue)
                 {
-                    var newPermitModel = (await _permitRepository.GetAll()).First(model => model.PermitId == permit.Id.Value);
-                    newPermitModel.EndTime = newPermit.PermitEndDate.Value;
-                    await _permitRepository.Save(newPermitModel);
+                    var storedPermit = (await _permitRepository.GetAll()).First(model => model.PermitId == permit.Id.Value);
+                    storedPermit.EndTime = newPermit.PermitEndDate.Value;
+                    await _permitRepository.Save(storedPermit);
                 }
                 return newPermit;
             }

@@ -14,10 +14,7 @@ namespace QuariTor.Services
         Task<IEnumerable<CreditCardModel>> GetAll();
         Task Save(CreditCardModel card);
         Task<DeleteCreditCardModel> Remove(CreditCardModel card);
-        /// <summary>
-        /// The parameter is named vehicle but takes a card.
-        /// </summary>
-        Task SetLastUsed(CreditCardModel vehicle);
+        Task SetLastUsed(CreditCardModel card);
         Task<CreditCardModel> GetDefault();
 
         #endregion

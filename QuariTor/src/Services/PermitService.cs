@@ -79,8 +79,7 @@ namespace QuariTor.Services
 
         public async Task<PermitModel> GetNewPermit(NewPermitRequestModel newpermit)
         {
-            var tariff = await _apiRepository.GetNewPermit(newpermit);
-            return tariff;
+            return await _apiRepository.GetNewPermit(newpermit);
         }
     }
 }

@@ -57,10 +57,10 @@ namespace QuariTor.Services
             var remotePermitsId = remotePermits.ListOfPermits.Select(model => model.PermitId);
 
             // Local permits
-            var localVehicles = await _permitsRepository.GetAll();
+            var localPermits = await _permitsRepository.GetAll();
 
             // Items not present in the remote response should be deleted from db
-            var deletedPermits = localVehicles.Where(vehicle => !remotePermitsId.Contains(vehicle.PermitId));
+            var deletedPermits = localPermits.Where(permit => !remotePermitsId.Contains(permit.PermitId));
 
             // Update values
             foreach (var model in remotePermits.ListOfPermits)
@@ -114,7 +114,7 @@ namespace QuariTor.Services
             var localCards = await _cardRepository.GetAll();
 
             // Items not present in the remote response should be deleted from db
-            var deletedCards = localCards.Where(vehicle => !remoteCardsId.Contains(vehicle.Id));
+            var deletedCards = localCards.Where(card => !remoteCardsId.Contains(card.Id));
 
             // Update values
             foreach (var model in remoteCards.ListOfCreditCards)

@@ -3,7 +3,6 @@ using Android.Graphics;
 using QuariTor.Droid;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
-using ButtonX = Xamarin.Forms.Button;
 using Hsp = Android.Graphics.Drawables.Shapes.RoundRectShape;
 using ShapeP = Android.Graphics.Drawables.Shapes.PathShape;
 
@@ -25,7 +24,7 @@ namespace QuariTor.Droid.Renderers
         /// The transparent background removes the default AppCompat button shape; whatever is drawn
         /// behind the element shows through.
         /// </summary>
-        protected override void OnElementChanged(ElementChangedEventArgs<ButtonX> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
 
