@@ -111,8 +111,7 @@ namespace QuariTor.ViewModels
                 return;
             }
 
-            ICardService cs = DependencyService.Get<ICardService>();
-            cs.StartCapture();
+            DependencyService.Get<ICardService>().StartCapture();
         }
 
         /// <summary>

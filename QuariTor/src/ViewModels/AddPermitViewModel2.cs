@@ -301,9 +301,8 @@ namespace QuariTor.ViewModels
 
         private bool IsTimeIntervalValid()
         {
-            double minutes1 = (EndDate.Date + EndTime).Subtract((StartDate.Date + StartTime)).TotalMinutes;
             // Equal start and end count as valid, since zero minutes passes.
-            return minutes1 >= 0;
+            return (EndDate.Date + EndTime).Subtract((StartDate.Date + StartTime)).TotalMinutes >= 0;
         }
 
         private bool IsEndDateValid()

@@ -170,10 +170,7 @@ namespace QuariTor.ViewModels
         {
             try
             {
-                AdvamInsertCreditCardResultModel insertCardResult;
-                insertCardResult = await this._advamIFrameService.SaveCreditCardAfterAdvamCardInsert(sessionQueryResponse);
-
-                return insertCardResult;
+                return await this._advamIFrameService.SaveCreditCardAfterAdvamCardInsert(sessionQueryResponse);
             }
             catch (Exception e)
             {

@@ -112,12 +112,9 @@ namespace QuariTor.ViewModels
                     return new AdvamResultModel { Error = "session ID empty - cannot make a session query" };
                 }
 
-                // The "as" cast yields null when the service returns some other type, which is
-                // then reported the same way as a failed query.
                 var result =
                     await _advamIFrameService.AdvamIFrameSessionQuery(
-                        new AdvamIFrameSessionQueryRequestModel { SessionId = sessionIdToQuery }) as
-                        AdvamSessionQueryResultModel;
+                        new AdvamIFrameSessionQueryRequestModel { SessionId = sessionIdToQuery });
 
                 if (result == null)
                 {

@@ -99,10 +99,10 @@ namespace QuariTor.ViewModels
             IsBusy = true;
             try
             {
-                var c = await _cardService.GetAll();
+                var cards = await _cardService.GetAll();
                 _cards.Clear();
                 CardsList.Clear();
-                CardsList.AddRange(c);
+                CardsList.AddRange(cards);
             }
             catch (Exception e)
             {

@@ -96,8 +96,7 @@ namespace QuariTor.ViewModels
             // Asks for about 50 metres of accuracy. The fix times out after 10 seconds, and a
             // timeout lands in the generic failure message.
             locator.DesiredAccuracy = 50;
-            var position = await locator.GetPositionAsync(TimeSpan.FromMilliseconds(10000), null, false);
-            return position;
+            return await locator.GetPositionAsync(TimeSpan.FromMilliseconds(10000), null, false);
         }
 
         private async Task Load()

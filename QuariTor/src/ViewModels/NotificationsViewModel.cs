@@ -81,7 +81,7 @@ namespace QuariTor.ViewModels
         {
             SaveSettingsCommand = new Command(async () => await Save());
             // The command parameter is ignored.
-            LoadCommand = new Command(async (vehicle) => await Load());
+            LoadCommand = new Command(async (parameter) => await Load());
             _notificationService = notificationService;
         }
 
@@ -132,9 +132,9 @@ namespace QuariTor.ViewModels
                 await _notificationService.Save(NotificationSettingsModel);
                 OnSettingsSaved();
             }
-            catch (ApiException o)
+            catch (ApiException e)
             {
-                OnNotificationSetFailed(o.Message);
+                OnNotificationSetFailed(e.Message);
             }
             catch (Exception e)
             {

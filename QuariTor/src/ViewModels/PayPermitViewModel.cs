@@ -412,11 +412,11 @@ namespace QuariTor.ViewModels
 
                 // Picks the payment page by platform; on any other platform nothing is pushed but
                 // the card id is still set.
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     await Navigation.PushAsync(new AdvamIFramePageIOS(Navigation, sessionRes, _permitModel, VehicleModel, LocationModel, _blockId));
                 }
-                else if (Device.RuntimePlatform == "Android")
+                else if (Device.RuntimePlatform == Device.Android)
                 {
                     await Navigation.PushAsync(new AdvamIFramePage(Navigation, sessionRes, _permitModel, VehicleModel, LocationModel, _blockId));
                 }

@@ -139,8 +139,7 @@ namespace QuariTor.ViewModels
                 });
 
             var activePermit = permits.Where(model => {
-                var abc = model.StartTime <= dateTimeNow && model.EndTime >= dateTimeNow;
-                return abc;
+                return model.StartTime <= dateTimeNow && model.EndTime >= dateTimeNow;
             }).OrderBy(model => { return model.StartTime; }).Select((PermitDisplayModel permit) =>
             {
 

@@ -144,7 +144,7 @@ namespace QuariTor.ViewModels
 
             try
             {
-                RegisterBindingModel _user = new RegisterBindingModel
+                RegisterBindingModel user = new RegisterBindingModel
                 {
                     PhoneNumber = Phone,
                     Email = Username,
@@ -154,7 +154,7 @@ namespace QuariTor.ViewModels
 				};
                 // The account must exist before logging in, so registration is awaited before the
                 // token request.
-                await _apiService.RegisterUser(_user);
+                await _apiService.RegisterUser(user);
 
                 // The token request uses the password grant with the phone number as the username,
                 // not the e-mail.

@@ -114,7 +114,7 @@ namespace QuariTor.ViewModels
             {
                 RepeatePasswordValidation = "The New Password and Confirmation Password do not match!";
             }
-            IsActiveSaveButton();
+            SetActiveButton();
         }
 
         private string ValidatePassword(string password)
@@ -122,7 +122,7 @@ namespace QuariTor.ViewModels
             var msg = string.Empty;
 
             // An empty password returns no message. The save button still stays off, because
-            // IsActiveSaveButton also requires both fields to be filled.
+            // SetActiveButton also requires both fields to be filled.
             if (!string.IsNullOrEmpty(password))
             {
                 // This needs one lowercase and one uppercase letter and at least 6 characters. The
@@ -138,7 +138,7 @@ namespace QuariTor.ViewModels
             return msg;
         }
 
-        private void IsActiveSaveButton()
+        private void SetActiveButton()
         {
             // The button is on only when both fields are filled and both validation messages are
             // empty.

@@ -32,7 +32,7 @@ namespace QuariTor.Views
                 Title = "Add Credit Card - Step 3 of 3";
             }
 
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
 		    {
 		        // On iOS, empty validation texts are set to one space instead of null.
 		        if (viewModel.CardNumberValidation == null) viewModel.CardNumberValidation = " ";
