@@ -34,7 +34,7 @@ namespace BelsaDex.Tariff
         /// <summary>
         /// Total of tariff costs plus service charges; a null charge list counts as zero.
         /// </summary>
-        public decimal Cost => Tariffs.Sum(x => x.Cost) + (ListOfServiceCharges?.Sum(x => x.Cost) ?? (decimal)0);
+        public decimal Cost => Tariffs.Sum(x => x.Cost) + (ListOfServiceCharges?.Sum(x => x.Cost) ?? 0m);
 
         /// <summary>
         /// Earliest tariff start; throws if Tariffs is empty, and so do EndTime, ToString and the

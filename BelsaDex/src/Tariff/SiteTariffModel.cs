@@ -31,7 +31,7 @@ namespace BelsaDex.Tariff
             tarrifCalendarItem.SetCalendarDatesForPermit(starTime);
 
             // Rounded to whole minutes, e.g. 59.6 minutes becomes 60.
-            int minutes = DoubleUtility.RoundedMinutes2Places((endTime-  (starTime)).TotalMinutes);
+            int minutes = DoubleUtility.RoundedMinutes((endTime-  (starTime)).TotalMinutes);
 
             var tar = tarrifCalendarItem.Tariff.GetTariffByDuration(minutes, tarrifCalendarItem, starTime, IsForExtend, listOfTariffItemsUsedToday, entirePermitStarTime ).Clone();
 

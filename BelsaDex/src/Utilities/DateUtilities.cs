@@ -64,9 +64,7 @@ namespace BelsaDex.Utilities
         /// </summary>
         public static DateTime RoundTo5Minutes(DateTime d)
         {
-            DateTime date = d.Date;
-
-            return date.AddSeconds(Math.Round(d.TimeOfDay.TotalSeconds / 300.0) * 300);
+            return d.Date.AddSeconds(Math.Round(d.TimeOfDay.TotalSeconds / 300.0) * 300);
         }
 
         /// <summary>

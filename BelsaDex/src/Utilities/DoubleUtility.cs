@@ -9,7 +9,7 @@ namespace BelsaDex.Utilities
         /// Rounds to whole minutes using banker's rounding, so 2.5 becomes 2; the cast overflows
         /// outside the int range.
         /// </summary>
-        public static int RoundedMinutes2Places(this double d)
+        public static int RoundedMinutes(this double d)
         {
             return (int)Math.Round(d);
         }
