@@ -56,7 +56,7 @@ namespace QuariTor.Tests
                 await phone.Do($"type Phone {taken}");
                 await phone.Do("type Email new-" + taken + "@example.com");
                 Assert.Contains("<Register> (disabled)", await phone.Do("type Password Secret1"));
-                await phone.Do("toggle smsNotif");
+                await phone.Do("toggle termsSwitch");
                 Assert.Contains($"Failed to register. Please try again.\n\nPhone number {taken} is already taken.", await phone.Do("tap Register"));
                 await phone.Do("tap Continue");
 

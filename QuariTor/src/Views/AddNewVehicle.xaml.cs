@@ -45,7 +45,7 @@ namespace QuariTor.Views
             }
 
 			BindingContext = _viewModel = viewModel;
-            _licencePlateInput.TextChanged += (e, o) =>
+            _licencePlateInput.TextChanged += (sender, args) =>
             {                
                 // A cleared field skips validation and normalisation.
                 if (string.IsNullOrEmpty(_licencePlateInput.Text))

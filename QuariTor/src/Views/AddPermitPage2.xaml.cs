@@ -214,10 +214,10 @@ namespace QuariTor.Views
         {
             var alert = new AlertViewPopup();
             alert.ShowAlert("Information!", newPermitModel.MaxStayModel.ToString());
-            alert.SetPositiveButton("Continue", new Action(() =>
+            alert.SetPositiveButton("Continue", () =>
             {
                 _viewModel.LoadPayPermitPageFromOutside(newPermitModel);
-            }));
+            });
             alert.SetNegativeButton("Cancel", null);
             LoadPopup(alert);
         }
@@ -232,7 +232,7 @@ namespace QuariTor.Views
             alert.ShowAlert("Warning!",
                 "Your start time is in the future. Your permit begins: " +
                 _viewModel.StartDate.ToString("dd-MM-yyyy hh:mm tt"));
-            alert.SetPositiveButton("Continue", new Action(async () => { await _viewModel.ProcessTimes(); }));
+            alert.SetPositiveButton("Continue", async () => { await _viewModel.ProcessTimes(); });
             alert.SetNegativeButton("Cancel", null);
             LoadPopup(alert);
         }
@@ -277,10 +277,9 @@ namespace QuariTor.Views
         
         private void OnHourClicked(object sender, EventArgs e)
         {
-            var hourAmount = ((Button) sender).ClassId;
             // ClassId holds the duration's IndexNumber from the item template, so it must be an
             // integer string or int.Parse throws.
-            _viewModel.SelectDuration(int.Parse(hourAmount));
+            _viewModel.SelectDuration(int.Parse(((Button) sender).ClassId));
         }
         
         private void Highlight(bool isExpert)

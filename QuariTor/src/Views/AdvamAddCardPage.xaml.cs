@@ -131,10 +131,10 @@ namespace QuariTor.Views
         {
             try
             {
-                var delimiterAlert = new AlertViewPopup();
+                var popup = new AlertViewPopup();
 
-                delimiterAlert.ShowAlert($"Success!", ViewModel.FromRegister ? "Registration is complete. You can now start parking!" : "Credit card details saved");
-                delimiterAlert.SetNeutralButton("Continue", async () =>
+                popup.ShowAlert($"Success!", ViewModel.FromRegister ? "Registration is complete. You can now start parking!" : "Credit card details saved");
+                popup.SetNeutralButton("Continue", async () =>
                 {
                     // IsBusy stays true from the first navigation until the user dismisses the
                     // result popup.
@@ -161,7 +161,7 @@ namespace QuariTor.Views
                     }
                 });
 
-                LoadPopup(delimiterAlert);
+                LoadPopup(popup);
             }
             catch (Exception e)
             {

@@ -32,7 +32,7 @@ namespace QuariTor.Views
 
             // Null or empty text shows the "Select" placeholder, and the caption turns blue only
             // once a value is present.
-            dropdown._entry.Text = hasValue ? text : "Select";
+            dropdown._valueLabel.Text = hasValue ? text : "Select";
             dropdown._label.TextColor = hasValue ? Color.FromHex("#0023D0") : Color.FromHex("#556B7C");
         }
         private static void OnErrorMessageChanged(BindableObject bindable, object oldValue, object newValue)

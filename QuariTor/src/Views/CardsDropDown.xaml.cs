@@ -54,15 +54,15 @@ namespace QuariTor.Views
 
             if (!(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 1] is AddCreditCard))
             {
-                var addVehicle = new AddCreditCard(new AddCreditCardViewModel(App.CreditCardsService), false);
-                addVehicle.OnCardSaved += async () =>
+                var addCreditCard = new AddCreditCard(new AddCreditCardViewModel(App.CreditCardsService), false);
+                addCreditCard.OnCardSaved += async () =>
                 {
                     // Pop the add page first, then reload, so the refreshed list includes the new
                     // card.
                     await Navigation.PopAsync();
                     _viewModel.LoadCommand.Execute(null);
                 };
-                await Navigation.PushAsync(addVehicle);
+                await Navigation.PushAsync(addCreditCard);
             }
         }
     }

@@ -63,7 +63,7 @@ namespace QuariTor.Views
         /// <param name="e">The e<see cref="System.EventArgs"/></param>
         void OnShowConfirmPasswordClicked(object sender, System.EventArgs e)
         {
-            (_confirmpsw.IsPassword) = !_confirmpsw.IsPassword;
+            _confirmpsw.IsPassword = !_confirmpsw.IsPassword;
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace QuariTor.Views
         /// <param name="e">The e<see cref="System.EventArgs"/></param>
         void OnShowNewPasswordClicked(object sender, System.EventArgs e)
         {
-            (_newpsw.IsPassword) = !_newpsw.IsPassword;
+            _newpsw.IsPassword = !_newpsw.IsPassword;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace QuariTor.Views
         /// <param name="e">The e<see cref="System.EventArgs"/></param>
         void OnShowOldPasswordClicked(object sender, System.EventArgs e)
         {
-            (_oldpsw.IsPassword) = !_oldpsw.IsPassword;
+            _oldpsw.IsPassword = !_oldpsw.IsPassword;
         }
 
         /// <summary>

@@ -95,14 +95,14 @@ namespace QuariTor.Views
 
         private async void AddNewCreditCard(object sender, EventArgs e)
         {
-            var MainMenu = (MasterDetailPage)Xamarin.Forms.Application.Current.MainPage;
-            var CurrentPage = (NavigationPage)MainMenu.Detail;
-            MainMenu.IsPresented = false;
+            var rootPage = (MasterDetailPage)Xamarin.Forms.Application.Current.MainPage;
+            var navigationPage = (NavigationPage)rootPage.Detail;
+            rootPage.IsPresented = false;
 
             // Pushes only when the page on top of the detail navigation stack is not
             // AddCreditCard. The casts above throw if the main page is not a MasterDetailPage
             // wrapping a NavigationPage.
-            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AddCreditCard))
+            if (!(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 1] is AddCreditCard))
             {
                 var addCreditCard = new AddCreditCard(new AddCreditCardViewModel(App.CreditCardsService), false);
                 // On save, the form is popped, and the list reloads when this page reappears.
@@ -117,11 +117,11 @@ namespace QuariTor.Views
 
         private async void AddNewCreditCardIFrame(object sender, EventArgs e)
         {
-            var MainMenu = (MasterDetailPage)Xamarin.Forms.Application.Current.MainPage;
-            var CurrentPage = (NavigationPage)MainMenu.Detail;
-            MainMenu.IsPresented = false;
+            var rootPage = (MasterDetailPage)Xamarin.Forms.Application.Current.MainPage;
+            var navigationPage = (NavigationPage)rootPage.Detail;
+            rootPage.IsPresented = false;
 
-            if (!(CurrentPage.Navigation.NavigationStack[CurrentPage.Navigation.NavigationStack.Count - 1] is AdvamAddCardPage))
+            if (!(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 1] is AdvamAddCardPage))
             {
 
                 // The card-entry session is opened with a zero amount. The reference carries the
@@ -146,13 +146,13 @@ namespace QuariTor.Views
             // template sets it.
             var button = sender as Xamarin.Forms.Button;
 
-            var args = button.CommandParameter as CreditCardModel;
+            var card = button.CommandParameter as CreditCardModel;
 
             // The one shared popup is reused for every confirmation, so each tap resets its title,
             // message and buttons. The card is deleted only from the Delete button.
-            AlertViewPopup.ShowAlert("Confirm delete?", "Are you sure you want to delete credit card ending " + args.LastFourDigits+"?");
+            AlertViewPopup.ShowAlert("Confirm delete?", "Are you sure you want to delete credit card ending " + card.LastFourDigits+"?");
             AlertViewPopup.SetPositiveButton("Delete", () => {
-                _viewModel.DeleteCardCommand.Execute(args);
+                _viewModel.DeleteCardCommand.Execute(card);
             });
             AlertViewPopup.SetNegativeButton("Cancel", null);
             LoadPopup(AlertViewPopup);

@@ -64,13 +64,13 @@ namespace QuariTor.Views {
 		}
 
 		async void SelectCreditCard (object sender, EventArgs e) {
-			CardsDropDown CardVM = new CardsDropDown (new CreditCardsViewModel (App.CreditCardsService));
-			CardVM.OnCreditCardSelected += async (item) => {
+			CardsDropDown cardsDropDown = new CardsDropDown (new CreditCardsViewModel (App.CreditCardsService));
+			cardsDropDown.OnCreditCardSelected += async (item) => {
 				_viewModel.Card = item;
 				await Navigation.PopAsync ();
 			};
 
-			await Navigation.PushAsync (CardVM);
+			await Navigation.PushAsync (cardsDropDown);
 		}
 	}
 }

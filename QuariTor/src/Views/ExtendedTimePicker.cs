@@ -35,7 +35,7 @@ namespace QuariTor.Views
 				propertyName: nameof(MinimumTime),
 				returnType: typeof(TimeSpan),
 				declaringType: typeof(ExtendedTimePicker),
-				defaultValue: new TimeSpan(0,0,0),
+				defaultValue: TimeSpan.Zero,
 				defaultBindingMode: BindingMode.OneWay);
 		
 		public TimeSpan MinimumTime

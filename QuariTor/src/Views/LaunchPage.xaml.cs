@@ -29,7 +29,7 @@ namespace QuariTor.Views
 			{
 				_launchPageViewModel.IsBusy = true;
 
-				var menuPage = new PermitsPage(new PermitsPageViewModel(App.PermitService, App.VehicleService, App.CreditCardsService));
+				var permitsPage = new PermitsPage(new PermitsPageViewModel(App.PermitService, App.VehicleService, App.CreditCardsService));
                 Page naviPage;
 
                 if(link != null && link.Link.PathAndQuery.ToLower().Contains("/extend"))
@@ -62,23 +62,23 @@ namespace QuariTor.Views
                         newPermitPage.SetDurations(await App.ApiService.GetDurationsList(permit));
                         newPermitPage.PermitSaved += async () =>
                         {
-                            await menuPage.Navigation.PopToRootAsync();
+                            await permitsPage.Navigation.PopToRootAsync();
                         };
                         naviPage = new NavigationPage(newPermitPage);
 
                         // Puts the permits page under the extension page as the stack root, so
                         // going back or popping to root after saving lands on the permits list.
-                        naviPage.Navigation.InsertPageBefore(menuPage, newPermitPage);
+                        naviPage.Navigation.InsertPageBefore(permitsPage, newPermitPage);
                     }
                     else
                     {
-                        naviPage = new NavigationPage(menuPage);
+                        naviPage = new NavigationPage(permitsPage);
 					}
 
 				}
                 else
                 {
-                    naviPage = new NavigationPage(menuPage);
+                    naviPage = new NavigationPage(permitsPage);
                 }
 
                 var masterPage = new MasterPage();

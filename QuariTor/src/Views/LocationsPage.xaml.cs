@@ -74,8 +74,8 @@ namespace QuariTor.Views
         {
             var btnSender = sender as Button;
             var location = btnSender.CommandParameter as BelsaDex.Location.LocationModel;
-            var popPage = new MapPage(location);
-            await Navigation.PushAsync(popPage);
+            var mapPage = new MapPage(location);
+            await Navigation.PushAsync(mapPage);
         }
 
         public async void LoadPopup(PopupPage popupPage)

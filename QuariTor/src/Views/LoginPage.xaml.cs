@@ -54,14 +54,14 @@ namespace QuariTor.Views
                 // Only links whose path or query contains "/extend" (case-insensitive) open the
                 // extension form; any other link lands on the permit list.
                 if (Link != null && Link.Link.PathAndQuery.ToLower().Contains("/extend")) {
-                    Dictionary<string, string> segments = Link.Link.ParseQuery();
+                    Dictionary<string, string> linkParams = Link.Link.ParseQuery();
                     PermitDisplayModel permit = null;
                     try {
                         // A missing permitId key, a non-numeric value or a failed lookup all fall
                         // into the empty catch, leaving permit null so the user lands on the plain
                         // permit list.
-                        int key = Convert.ToInt32(segments["permitId"]);
-                        permit = await App.PermitService.GetById(key);
+                        int permitId = Convert.ToInt32(linkParams["permitId"]);
+                        permit = await App.PermitService.GetById(permitId);
                     } catch (Exception) { }
                     
 

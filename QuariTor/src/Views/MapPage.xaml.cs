@@ -28,27 +28,27 @@ namespace QuariTor.Views
             // A 0.1 mile radius keeps the view tightly on the spot.
             Map.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMiles(0.1)));
 
-            String addressVar = "";
+            String address = "";
 
             if(location.AddressLine1 != null)
             {
-                addressVar += location.AddressLine1;
+                address += location.AddressLine1;
             }
             if (location.AddressLine2 != null)
             {
                 // When AddressLine1 is null the label starts with ", ".
-                addressVar += ", " + location.AddressLine2;
+                address += ", " + location.AddressLine2;
             }
             if (location.AddressLine3 != null)
             {
-                addressVar += ", " + location.AddressLine3;
+                address += ", " + location.AddressLine3;
             }
 
             var pin = new Pin
             {
                 Type = PinType.Place,
                 Position = position,
-                Label = addressVar,
+                Label = address,
                 Address = location.AddressLine1
             };
 

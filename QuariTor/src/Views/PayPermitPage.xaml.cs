@@ -82,7 +82,7 @@ namespace QuariTor.Views
 			LoadPopup(CvvPopupPage);
 		}
 
-		private async void AddCreditCard(object sender, System.EventArgs e)
+		private async void SelectCreditCard(object sender, System.EventArgs e)
 		{
 			var cardsDropDown = new CardsDropDown(new CreditCardsViewModel(App.CreditCardsService));
 			cardsDropDown.OnCreditCardSelected += async item =>

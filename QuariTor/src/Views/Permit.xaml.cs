@@ -52,7 +52,6 @@ namespace QuariTor.Views
          defaultBindingMode: BindingMode.OneWay,
          propertyChanged: (bindable, value, newValue) =>
          {
-             var control = (Permit)bindable;
          });
 
         /// <summary>
@@ -125,7 +124,6 @@ namespace QuariTor.Views
 
         private static void OnPermitChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var control = (Permit)bindable;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace QuariTor.Views
 			Active.Clicked += (sender, args) =>
 			{
 				SetNowDateForPermits(viewModel.ActivePermits);
-				Permists.ItemsSource = viewModel.ActivePermits;
+				PermitsList.ItemsSource = viewModel.ActivePermits;
 				VisualStateManager.GoToState(Prepaid, "Normal");
 				VisualStateManager.GoToState(Active, "Selected");
 			};
@@ -72,7 +72,7 @@ namespace QuariTor.Views
 			Prepaid.Clicked += (sender, args) =>
 			{
 				SetNowDateForPermits(viewModel.InactivePermits);
-				Permists.ItemsSource = viewModel.InactivePermits;
+				PermitsList.ItemsSource = viewModel.InactivePermits;
 				VisualStateManager.GoToState(Prepaid, "Selected");
 				VisualStateManager.GoToState(Active, "Normal");
 			};
@@ -202,12 +202,12 @@ namespace QuariTor.Views
 				AlertView.SetNeutralButton("Continue",
 					async () =>
 					{
-						var popupPage = new AddNewVehicle(new AddVehicleViewModel(App.VehicleService), false);
-						popupPage.OnVehicleSaved += async () =>
+						var addVehiclePage = new AddNewVehicle(new AddVehicleViewModel(App.VehicleService), false);
+						addVehiclePage.OnVehicleSaved += async () =>
 						{
 							await Navigation.PopAsync();
 						};
-						await Navigation.PushAsync(popupPage);
+						await Navigation.PushAsync(addVehiclePage);
 					});
 
 				AlertView.Show(AlertView.Type.Info);
